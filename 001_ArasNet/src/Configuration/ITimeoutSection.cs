@@ -1,0 +1,10 @@
+namespace Aras.Net.Configuration
+{
+	/// <summary>
+	/// Configured overall request timeout value.
+	/// </summary>
+	public interface ITimeoutSection
+	{
+		int Value { get; }
+	}
+}
