@@ -28,7 +28,7 @@ namespace Aras.Diagnostics
 
 		static UnhandledErrorHandler()
 		{
-			Path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Aras Innovator\";
+			Path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Aras Innovator") + System.IO.Path.DirectorySeparatorChar;
 			AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 		}
 
@@ -44,7 +44,7 @@ namespace Aras.Diagnostics
 		        // The time stamp uses hyphens instead of colons so that it is valid in a file
 		        // name.
 		        var currentTime = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture);
-		        // Path ends in a backslash, so the two values join straight into one name, e.g.
+		        // Path ends in a directory separator, so the two values join straight into one name, e.g.
 		        // "2024-01-31 13-05-09_UnhandledEx_info.log". Two reports of the same type in the
 		        // same second go to one file, and the second is appended.
 		        var filePath = string.Format(CultureInfo.InvariantCulture, Path + LogFileNameFormat, currentTime, type.ToString());
