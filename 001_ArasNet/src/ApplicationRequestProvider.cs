@@ -346,6 +346,8 @@ public class ApplicationRequestProvider
 
     private static void SetupTcpKeepAliveBehavior(IRequestProviderSection sectionReqProvider)
     {
+        if (sectionReqProvider?.TcpKeepAlive.Enabled == true)
+            ServicePointManager.SetTcpKeepAlive(true, sectionReqProvider.TcpKeepAlive.StartTime, sectionReqProvider.TcpKeepAlive.PacketsInterval);
     }
 
     /// <summary>

@@ -35,7 +35,7 @@ internal sealed class ClientCertificateProvider : IClientCertificateProvider, ID
         get => _externalClientCertificate;
         set
         {
-            _externalClientCertificate?.Dispose();
+            if (!ReferenceEquals(_externalClientCertificate, value)) _externalClientCertificate?.Dispose();
 
             _externalClientCertificate = value;
         }
@@ -66,7 +66,7 @@ internal sealed class ClientCertificateProvider : IClientCertificateProvider, ID
             case CertificateSourceType.File:
                 certificate = _certificateLoader.LoadFromFile(settingsProvider.AbsoluteFilePath, settingsProvider.Password);
                 break;
-            case CertificateSourceType.Store:
+            case CertificateSourceType.CertificateStore:
                 // A store source needs StoreName, StoreLocation and FindType to be set. A missing
                 // one throws InvalidOperationException when its Value is read.
                 certificate = _certificateLoader.LoadFromStore(

@@ -76,7 +76,7 @@ public class ConfigurationManagerWrapper : IConfigurationManager
     /// <inheritdoc />
     public void RefreshSection(string sectionName)
     {
-#if NETSTANDARD2_0 || NETFRAMEWORK
+#if NETSTANDARD2_0 || NETFRAMEWORK || NET
         ConfigurationManager.RefreshSection(sectionName);
 #else
         throw new NotImplementedException();

@@ -1,0 +1,11 @@
+namespace Aras.Net;
+
+/// <summary>
+/// Supplies the credentials for basic authentication.
+/// </summary>
+public interface IBasicAuthenticationSettingsProvider
+{
+    string UserName { get; }
+
+    string UserPassword { get; }
+}

@@ -1,0 +1,11 @@
+using System.Net;
+
+namespace Aras.Net;
+
+/// <summary>
+/// Supplies the cookie container used for requests.
+/// </summary>
+public interface ICookieContainerProvider
+{
+    CookieContainer CookieContainer { get; }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace Aras.Net;
+
+/// <summary>
+/// Supplies the headers added to requests.
+/// </summary>
+public interface IHeadersSettingsProvider
+{
+    IList<KeyValuePair<string, string>> Headers { get; }
+}
