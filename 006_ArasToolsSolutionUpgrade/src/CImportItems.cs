@@ -50,8 +50,8 @@ namespace Aras.Tools.SolutionUpgrade
                 // id are exempt from the id-or-where rule. ProcessVersionableItem later gives such
                 // relationships a where clause or an add action.
                 if ((isItemVersionable)
-                        ? itemInXml.SelectNodes("//Item[(@action='add' or action='edit') and not(@id) and not(@where) and not(source_id/text()='" + itemId + "')]").Count > 0
-                        : itemInXml.SelectNodes("//Item[(@action='add' or action='edit') and not(@id) and not(@where)]").Count > 0)
+                        ? itemInXml.SelectNodes("//Item[(@action='add' or @action='edit') and not(@id) and not(@where) and not(source_id/text()='" + itemId + "')]").Count > 0
+                        : itemInXml.SelectNodes("//Item[(@action='add' or @action='edit') and not(@id) and not(@where)]").Count > 0)
                 {
                     throw new CItemException(-1, ResourceManager.ResourceManagerInstance.GetMessage("ItemsMustHaveIdOrWhereSet"),
                         ResourceManager.ResourceManagerInstance.GetMessage("ErrorEmptyIdOrWhere"), null);

@@ -13,8 +13,8 @@ namespace Aras.Tools.SolutionUpgrade
     public interface ICItemHelper
     {
         /// <summary>
-        /// Sends raw AML to the server and returns the response document rather than throwing on a
-        /// fault result.
+        /// Sends raw AML to the server and returns the whole response document; a fault result
+        /// throws CItemException with its fault code (0 means nothing found).
         /// </summary>
         XmlDocument applyAML(string aml);
         XmlDocument applySQL(string sqlXml);

@@ -100,10 +100,10 @@ namespace Aras.Tools.SolutionUpgrade
     private void CopyToTempDirectory(string lpPath, string lpPackage)
     {
       tempManifestDirectoryPath = GetTemporaryDirectory();
-      // The package folder follows the layout <package>/Import/Fixes, which is where the import
-      // looks for fix files.
+      // The package folder is the Fixes folder under the path the manifest records for the
+      // package, which is where the import looks for its files.
       string packageFolderPath = iOWrapper.PathCombine(
-          tempManifestDirectoryPath, lpPackage, "Import", "Fixes");
+          ExportImportBase.GetPackagePath(tempManifestFile.AddPackage(lpPackage), tempManifestDirectoryPath), "Fixes");
       iOWrapper.DirectoryCreateDirectory(packageFolderPath);
       CopyLanguagePack(packageFolderPath, lpPath);
       tempPackagesNames.Add(lpPackage);

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Security;
 using System.Security.Cryptography;
 using System.Xml;
-using Aras.Tools.SolutionUpgrade.Exceptions;
 
 namespace Aras.Tools.SolutionUpgrade.ImportDependencies
 {
