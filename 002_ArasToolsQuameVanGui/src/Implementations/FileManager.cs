@@ -11,5 +11,10 @@ namespace Aras.Tools.QuameVanGui.Implementations
         {
             return File.Exists(filePath);
         }
+
+        internal static bool DirectroryExists(string directoryPath)
+        {
+            return Directory.Exists(directoryPath);
+        }
     }
 }

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Aras.Tools.TallaRia;
+using Aras.Tools.TallaRia.Implementations;
 using Aras.Tools.TallaRia.Helpers;
 using Aras.Tools.TallaRia.Interfaces;
 using Aras.Tools.TallaRia.Models;
@@ -221,7 +222,7 @@ namespace Aras.Tools.QuameVanGui.ViewModels {
           Logger.Log.Info(CoreResources.OperationSucceeded.GetStringByFormat(this._inputPropertyPackage.ActionType));
         }
       }
-      catch (ThreadAbortException) {
+      catch (OperationCanceledException) {
         if (this._cancelRequested) {
           Logger.Log.Info(CommonResources.DownloadCancelledByUser);
           StatusMessage = CommonResources.DownloadCancelledByUser;

@@ -150,7 +150,7 @@ namespace Aras.Tools.QuameVanGui.ViewModels
                 {
                     // Contains is a substring test, so an installed "de" also enables a code such
                     // as "de-AT".
-                    if (_uiInputData.InstalledLanguages.Any(il => l.Code.Contains(il)))
+                    if (_uiInputData.InstalledLanguages != null && _uiInputData.InstalledLanguages.Any(il => l.Code.Contains(il)))
                     {
                         l.IsEnabled = true;
                         return;

@@ -119,7 +119,7 @@ namespace Aras.Tools.QuameVanGui.ViewModels
             {
                 string pathPackageVersion = packageItemViewModel.Package.PackagePath;
                 // The package is removed from storage first, so if that fails the list still shows
-                // it. The error is reported and logged, then rethrown.
+                // it. The error is reported and logged.
                 RemovePackageFromLocalStorage(pathPackageVersion);
                 RemovePackageFromPackageList(packageItemViewModel);
             }
@@ -127,7 +127,6 @@ namespace Aras.Tools.QuameVanGui.ViewModels
             {
                 MessageBoxWpf.ShowError(CommonResources.FailedTogetPackages.GetStringByFormat(ex.Message));
                 Logger.Log.Error("Failed to remove local package", ex);
-                throw;
             }
         }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using Aras.Tools.TallaRia;
+using Aras.Tools.TallaRia.Implementations;
 using Aras.Tools.TallaRia.Interfaces;
 using Aras.Tools.TallaRia.Models;
 using Aras.Tools.QuameVanGui.Extensions;
@@ -91,9 +92,6 @@ namespace Aras.Tools.QuameVanGui.ViewModels
             {
                 MessageBoxWpf.ShowError(ex.Message);
                 Logger.Log.Error("Failed to add reference package", ex);
-
-                // Rethrown after the message and log, so the failure still reaches the caller.
-                throw;
             }
         }
         private void AddReferenceDropAndDrop(object inObject)
@@ -139,8 +137,6 @@ namespace Aras.Tools.QuameVanGui.ViewModels
             {
                 MessageBoxWpf.ShowError(CommonResources.FailedTogetPackages.GetStringByFormat(ex.Message));
                 Logger.Log.Error("Failed to get local packages", ex);
-
-                throw;
             }
 
             return GroupPackageItems;

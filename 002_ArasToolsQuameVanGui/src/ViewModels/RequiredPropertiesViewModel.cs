@@ -12,6 +12,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using CoreResources = Aras.Tools.TallaRia.Resources.CommonResources;
+using FileManager = Aras.Tools.QuameVanGui.Implementations.FileManager;
 
 namespace Aras.Tools.QuameVanGui.ViewModels
 {

@@ -36,8 +36,8 @@ namespace Aras.Tools.QuameVanGui.ViewModels
             // Clears notifications from any earlier run before this one begins writing its own.
             Logger.NotificationAppend.CleanNotification();
 
-            // Runs the restore off the UI thread so the window stays responsive; nothing awaits
-            // this task, so a failure other than a thread abort is not reported here.
+            // Runs the restore off the UI thread so the window stays responsive; a failure is
+            // logged and shown as the restore status.
             System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 Restore();
@@ -165,7 +165,7 @@ namespace Aras.Tools.QuameVanGui.ViewModels
                 var result = _packageManager.PerformAction(restoreInput, System.Threading.CancellationToken.None);
                 if (result.IsFail)
                 {
-                    Logger.Log.Info(TallaRia.Resources.CommonResources.OperationFailed.GetStringByFormat(restoreInput.ActionType));
+                    Logger.Log.Error(TallaRia.Resources.CommonResources.OperationFailed.GetStringByFormat(restoreInput.ActionType));
                     OnFail();
                 }
                 else
@@ -184,10 +184,10 @@ namespace Aras.Tools.QuameVanGui.ViewModels
                     Logger.Log.Info(TallaRia.Resources.CommonResources.OperationSucceeded.GetStringByFormat(restoreInput.ActionType));
                 }
             }
-            catch (System.Threading.ThreadAbortException)
+            catch (Exception ex)
             {
                 OnFail();
-                Logger.Log.Info(TallaRia.Resources.CommonResources.OperationFailed.GetStringByFormat(TallaRia.Models.ActionType.Restore));
+                Logger.Log.Error(TallaRia.Resources.CommonResources.OperationFailed.GetStringByFormat(TallaRia.Models.ActionType.Restore), ex);
             }
             // Set whether the run succeeded or failed, so anything waiting on the finished state
             // is released.

@@ -5,6 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using Aras.Tools.TallaRia;
+using Aras.Tools.TallaRia.Implementations;
 using Aras.Tools.TallaRia.Interfaces;
 using Aras.Tools.TallaRia.Helpers;
 using Aras.Tools.TallaRia.Models;
@@ -259,7 +260,7 @@ namespace Aras.Tools.QuameVanGui.ViewModels
 
             try
             {
-                _inputPropertyPackage.ActionType = ActionType.Download;
+                _inputPropertyPackage.ActionType = ActionType.SubscriberDownload;
                 _inputPropertyPackage.LogLevel = LogLevel.ConsoleDetail;
 
                 var operationResult = _packageManager.PerformAction(_inputPropertyPackage, token);

@@ -1,5 +1,6 @@
 using System.Windows;
 using Aras.Tools.TallaRia;
+using Aras.Tools.TallaRia.Implementations;
 using Aras.Tools.TallaRia.Interfaces;
 using Aras.Tools.TallaRia.Models;
 using Aras.Tools.QuameVanGui.Extensions;

@@ -237,7 +237,7 @@ namespace Aras.Tools.QuameVanGui.ViewModels
                     _uiInputData.SubscriberInnovatorBuildNumber = buildNumberResult.Result;
                     // The subscriber language is taken from the current UI culture, e.g. "en" for
                     // en-US.
-                    _uiInputData.SubscriberLanguage = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+                    _uiInputData.SubscriberLanguage = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
                 }
 
                 _showPackageList?.Invoke();

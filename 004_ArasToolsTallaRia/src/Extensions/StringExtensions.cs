@@ -27,7 +27,7 @@ namespace Aras.Tools.TallaRia.Extensions
 		/// Inverse of EscapeXmlCodes; null or empty input comes back unchanged. "&amp;amp;" is
 		/// decoded last so that "&amp;amp;lt;" becomes "&amp;lt;", not "&lt;".
 		/// </summary>
-		internal static string UnescapeXmlCodes(string str)
+		internal static string UnescapeXmlCodes(this string str)
 		{
 			if (string.IsNullOrEmpty(str))
 			{
@@ -46,7 +46,7 @@ namespace Aras.Tools.TallaRia.Extensions
 		/// "&amp;" is encoded first; otherwise the ampersands of the entities added afterwards
 		/// would be encoded again. "a&lt;b" becomes "a&amp;lt;b".
 		/// </summary>
-		internal static string EscapeXmlCodes(string str)
+		internal static string EscapeXmlCodes(this string str)
 		{
 			if (string.IsNullOrEmpty(str))
 			{
@@ -65,7 +65,7 @@ namespace Aras.Tools.TallaRia.Extensions
 		/// Input must not be null. Each control character becomes two numeric character references,
 		/// which an XML reader turns into a backslash and a letter.
 		/// </summary>
-		internal static string ReplaceLineBreaks(string str)
+		internal static string ReplaceLineBreaks(this string str)
 		{
 			// Convert line breaks to character representations
 			str = str.Replace("\n", "&#92;&#110;") // '\n'
@@ -77,7 +77,7 @@ namespace Aras.Tools.TallaRia.Extensions
 		/// <summary>
 		/// Reverses ReplaceLineBreaks; input must not be null.
 		/// </summary>
-		internal static string RetrieveLineBreaks(string str)
+		internal static string RetrieveLineBreaks(this string str)
 		{
 			// Convert character representations back to line breaks
 			str = str.Replace("&#92;&#110;", "\n") // '\n'
@@ -90,7 +90,7 @@ namespace Aras.Tools.TallaRia.Extensions
 		/// Trims, then removes at most one leading and one trailing quote of either kind; the
 		/// quotes need not match, so 'abc" becomes abc.
 		/// </summary>
-		internal static string WrapInSingleQuotes(string str)
+		internal static string WrapInSingleQuotes(this string str)
 		{
 			if (string.IsNullOrEmpty(str))
 			{
@@ -119,7 +119,7 @@ namespace Aras.Tools.TallaRia.Extensions
 			return result;
 		}
 
-		internal static string ReplaceQuotesToDoubleQuotes(string str)
+		internal static string ReplaceQuotesToDoubleQuotes(this string str)
 		{
 			if (string.IsNullOrEmpty(str))
 			{
@@ -129,7 +129,7 @@ namespace Aras.Tools.TallaRia.Extensions
 			return str.Replace(ConstPackageConfig.SingleQuote, ConstPackageConfig.DoubleQuotes);
 		}
 
-		internal static string ReplaceBackSlashToForwardSlash(string str)
+		internal static string ReplaceBackSlashToForwardSlash(this string str)
 		{
 			if (string.IsNullOrEmpty(str))
 			{
@@ -143,7 +143,7 @@ namespace Aras.Tools.TallaRia.Extensions
 		/// Removes every double quote before wrapping: a"b becomes "ab". Null stays null and empty
 		/// becomes two quotes.
 		/// </summary>
-		internal static string WrapInDoubleQuotes(string str)
+		internal static string WrapInDoubleQuotes(this string str)
 		{
 			return str == null ? str : string.Format(CultureInfo.InvariantCulture, "\"{0}\"", str.Replace("\"", string.Empty));
 		}
@@ -153,7 +153,7 @@ namespace Aras.Tools.TallaRia.Extensions
 		/// tag; "x f(a(b),c)" with name "f" and tags "(" and ")" gives "a(b),c". Only the first
 		/// character of each tag is compared, and the name search ignores case.
 		/// </summary>
-		internal static string ExtractValueBetweenTagsFunction(string source, string nameFunction, string startTag, string endTag, bool byLastFunction = false)
+		internal static string ExtractValueBetweenTagsFunction(this string source, string nameFunction, string startTag, string endTag, bool byLastFunction = false)
 		{
 			if (string.IsNullOrEmpty(source)
 				|| string.IsNullOrEmpty(nameFunction)
@@ -211,7 +211,7 @@ namespace Aras.Tools.TallaRia.Extensions
 		/// Rebuilds the call around the inner value using nameFunction as passed, so a match on
 		/// "F(x)" with name "f" returns "f(x)".
 		/// </summary>
-		internal static string ExtractFullValueBetweenTagsFunction(string source, string nameFunction, string startTag, string endTag, bool byLastFunction = false)
+		internal static string ExtractFullValueBetweenTagsFunction(this string source, string nameFunction, string startTag, string endTag, bool byLastFunction = false)
 		{
 			if (string.IsNullOrEmpty(source)
 				|| string.IsNullOrEmpty(nameFunction)
@@ -225,7 +225,7 @@ namespace Aras.Tools.TallaRia.Extensions
 			return valueBetweenTags;
 		}
 
-		internal static string WrapStringInTags(string str, string startTag, string endTag)
+		internal static string WrapStringInTags(this string str, string startTag, string endTag)
 		{
 			var sb = new StringBuilder();
 			sb.Append(startTag);
@@ -237,7 +237,7 @@ namespace Aras.Tools.TallaRia.Extensions
 		/// <summary>
 		/// "x" becomes "@{x}".
 		/// </summary>
-		internal static string WrapInResourceTags(string str)
+		internal static string WrapInResourceTags(this string str)
 		{
 			return WrapStringInTags(str, ConstPackageConfig.AtAndStartBrace, ConstPackageConfig.EndBrace);
 		}

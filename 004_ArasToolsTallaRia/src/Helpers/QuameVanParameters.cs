@@ -75,9 +75,9 @@ namespace Aras.Tools.TallaRia.Helpers
                 AddToDictionaryIfNotExists(ref dictForCheckingProperty, InputParameters.SystemProperties.PackageName);
                 AddToDictionaryIfNotExists(ref dictForCheckingProperty, InputParameters.SystemProperties.PackageVersion);
 
-                // Export and download always derive both paths from name and version under the
+                // Download always derives both paths from name and version under the
                 // workspace folder, ignoring any caller-supplied path.
-                if (InputParameters.ActionType == ActionType.CodeUpdateExport || InputParameters.ActionType == ActionType.SubscriberDownload)
+                if (InputParameters.ActionType == ActionType.Download || InputParameters.ActionType == ActionType.SubscriberDownload)
                 {
                     InputParameters.PackageRealPath = Path.Combine(QuameVanWorkspace.QuameVanFolder, InputParameters.SystemProperties.PackageName.Value, InputParameters.SystemProperties.PackageVersion.Value);
                     InputParameters.PackageConfigPath = Path.Combine(InputParameters.PackageRealPath, "package.config");

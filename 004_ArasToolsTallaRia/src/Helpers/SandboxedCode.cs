@@ -1,8 +1,4 @@
 using Aras.Tools.TallaRia.Implementations;
-using WelroLin.Security.Implementation.CodeRunner;
-using WelroLin.Security.Implementation.SignatureChecker;
-using WelroLin.Security.Implementations;
-using WelroLin.Security.Interfaces;
 
 namespace Aras.Tools.TallaRia.Helpers
 {

@@ -68,7 +68,7 @@ namespace Aras.Tools.TallaRia.Implementations
             if (!string.IsNullOrEmpty(copy.File))
             {
                 var path = Path.Combine(packagePath, copy.File);
-                files.Add(new KeyValuePair<string, string>(path, toDirect));
+                files.Add(new KeyValuePair<string, string>(path, string.Empty));
             }
 
             foreach (var file in files)

@@ -52,8 +52,8 @@ namespace Aras.Tools.TallaRia.Implementations
             try
             {
                 // The git backup runs for every module before any install task, so the restore
-                // point describes the tree as it stood before changes; it only runs on Windows.
-                if (_inputParameters.DoBackupCodeTreeToGit && RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+                // point describes the tree as it stood before changes.
+                if (_inputParameters.DoBackupCodeTreeToGit)
                 {
                     var restorePoint = new RestorePoint() { InputParameters = _inputParameters };
                     // Fills restorePoint with one entry per module that changes at least one file;

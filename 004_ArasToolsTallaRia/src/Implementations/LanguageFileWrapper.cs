@@ -91,7 +91,7 @@ namespace Aras.Tools.TallaRia.Implementations
             }
             else
             {
-                throw new QuameVanException(CommonResources.ResourceFileNotFoundI18N.GetStringByFormat(ResourceExist(FileResourceName)));
+                throw new QuameVanException(CommonResources.ResourceFileNotFoundI18N.GetStringByFormat(GetFilePath(FileResourceName)));
             }
 
             return languageFiles;

@@ -4,7 +4,6 @@ using System.Linq;
 using Aras.Tools.TallaRia.Extensions;
 using Aras.Tools.TallaRia.Helpers;
 using Aras.Tools.TallaRia.Interfaces;
-using Aras.Tools.TallaRia.Interfaces.Packages;
 using Aras.Tools.TallaRia.Models;
 using Aras.Tools.TallaRia.Resources;
 using System.IO;

@@ -55,7 +55,7 @@ namespace Aras.Tools.TallaRia.Implementations
                     var packageProperty = XmlService.XmlDeserializeFromString<PropertyPackage>(docRoot.DocumentElement.OuterXml);
 
                     if (properties.ContainsKey(packageProperty.Name) && !properties[packageProperty.Name].ValueIsSetByTask &&
-                        !properties[packageProperty.Name].ReadOnly)
+                        !properties[packageProperty.Name].ReadOnly && !properties[packageProperty.Name].SetByUser)
                     {
                         properties[packageProperty.Name].Value = packageProperty.Value;
                     }
@@ -239,7 +239,7 @@ namespace Aras.Tools.TallaRia.Implementations
                     continue;
                 }
 
-                lineResult = lineResult.Replace(lexem.LexemName, lexem.ReplaceDefault);
+                lineResult = Regex.Replace(lineResult, "\\$\\{[^}]*\\}", macro => macro.Value.Replace(lexem.LexemName, lexem.ReplaceDefault));
             }
 
             return lineResult;

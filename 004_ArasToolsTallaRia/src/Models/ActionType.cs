@@ -10,6 +10,8 @@ namespace Aras.Tools.TallaRia.Models
 		Install,
 		Restore,
 		UndoDownload,
-		SubscriberDownload
+		SubscriberDownload,
+		Cleanup = UndoDownload,
+		CancelDownload = UndoDownload
 	}
 }

@@ -26,6 +26,8 @@ namespace Aras.Tools.TallaRia.Models
         /// <summary>
         /// Maximum level of logging
         /// </summary>
-        Debug
+        Debug,
+        Information = Info,
+        ConsoleDetail = Debug
     }
 }

@@ -23,7 +23,8 @@ namespace Aras.Tools.TallaRia.Models
         /// <summary>
         /// Warning
         /// </summary>
-        Warning
+        Warning,
+        SuccessWithwarning = Warning
     }
     /// <summary>
     /// Enum that define a status of preparation stage
@@ -57,7 +58,8 @@ namespace Aras.Tools.TallaRia.Models
         /// <summary>
         /// Subscriber with use of powershell script void FetchNewerVersionsFromSubscriber, should contain version file too
         /// </summary>
-        Subscriber
+        Subscriber,
+        Installed = Local
     }
 
   
@@ -108,6 +110,10 @@ namespace Aras.Tools.TallaRia.Models
         /// <summary>
         /// Bool
         /// </summary>
-        Bool
+        Bool,
+        FilePath = File,
+        DirectoryPath = Directory,
+        ComboboxWithExternalDataSource = ComboBox,
+        CheckBox = Bool
     }
 }

@@ -49,10 +49,10 @@ namespace Aras.Tools.TallaRia.Tasks
 
             if (!string.IsNullOrEmpty(_copy.File))
             {
-                // A single File is copied straight into targetPath with the target's own full path
-                // as its value, so Path.Combine below yields that target path itself.
+                // A single File is copied straight into targetPath: its relative folder is empty, so
+                // Path.Combine below yields the target path itself.
                 string sourceDirectory = Path.Combine(_packagePath, _copy.File);
-                files.Add(new KeyValuePair<string, string>(sourceDirectory, targetPath));
+                files.Add(new KeyValuePair<string, string>(sourceDirectory, string.Empty));
             }
 
             foreach (var copyFile in files)

@@ -30,7 +30,7 @@ internal class ExecTask(Exec exec, IPackageConfigWrapper packageConfigWrapper, I
     /// <summary>
     ///     Path to output
     /// </summary>
-    private static string _outputPathForExec = string.Empty;
+    private string _outputPathForExec = string.Empty;
 
     /// <summary>
     ///     Represents execution properties
@@ -46,7 +46,7 @@ internal class ExecTask(Exec exec, IPackageConfigWrapper packageConfigWrapper, I
     /// <summary>
     ///     Flag to specify where output of file will be writen
     /// </summary>
-    private static bool IsOutputToFile;
+    private bool IsOutputToFile;
 
     /// <summary>
     ///     The object for locking in the event process for writing to log
@@ -162,8 +162,7 @@ internal class ExecTask(Exec exec, IPackageConfigWrapper packageConfigWrapper, I
 
                 if (!string.IsNullOrEmpty(_exec.Output))
                 {
-                    // These flags are static, so all instances share them and the last task to
-                    // start decides where output goes.
+                    // Each task keeps its own output target.
                     IsOutputToFile = true;
                     _outputPathForExec = Path.Combine(_process.StartInfo.WorkingDirectory, _exec.Output);
                     FileManager.CreateFileIfNotExists(_outputPathForExec);

@@ -44,7 +44,7 @@ internal class ImportDBPatchType(ImportDBPatch importDBPatch, InputParameters in
         // any login is made.
         if (!string.IsNullOrEmpty(paramName))
         {
-            throw new ArgumentNullException(CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(paramName));
+            throw new ArgumentNullException(paramName, CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(paramName));
         }
 
         CItemHelper cItemHelper = CreateCItemHelper();
@@ -100,7 +100,7 @@ internal class ImportDBPatchType(ImportDBPatch importDBPatch, InputParameters in
         FileManager.CreateFileIfNotExists(logFilePath);
         return new SolutionUpgradeContext
         {
-            Action = ImportExport.ImportDBPatch,
+            Action = ImportExport.ImportDPPatch,
             Verbose = _inputParameters.LogLevel == LogLevel.Info,
             DataBase = _inputParameters.SystemProperties.InnovatorDb.Value,
             UserName = _inputParameters.SystemProperties.InnovatorUserName.Value,

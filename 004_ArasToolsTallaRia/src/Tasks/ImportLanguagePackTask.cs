@@ -41,7 +41,7 @@ internal class ImportLanguagePackTask(ImportLanguagePack import, InputParameters
         });
         if (!string.IsNullOrEmpty(paramName))
         {
-            throw new ArgumentNullException(CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(paramName));
+            throw new ArgumentNullException(paramName, CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(paramName));
         }
 
         CItemHelper cItemHelper = CreateCItemHelper();

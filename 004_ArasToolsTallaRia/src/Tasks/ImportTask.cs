@@ -56,7 +56,7 @@ internal class ImportTask(Import import, InputParameters inputParameters, string
         // release.
         if (!string.IsNullOrEmpty(paramName))
         {
-            throw new ArgumentNullException(CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(paramName));
+            throw new ArgumentNullException(paramName, CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(paramName));
         }
 
         IMessagesFactory messagesFactory = new MessagesFactory();

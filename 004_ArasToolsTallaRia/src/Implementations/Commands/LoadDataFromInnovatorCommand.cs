@@ -26,7 +26,7 @@ namespace Aras.Tools.TallaRia.Implementations.Commands
 
             // On failure the existing ServerName stays unchanged; the failed result is still
             // returned to the caller.
-            if (getInnovatorServerNameOperationResult.Status == OperationResultStatus.Success)
+            if (getInnovatorServerNameOperationResult.Status == StatusResult.Success)
             {
                 QuameVanParameters.Instance.InputParameters.ServerName = getInnovatorServerNameOperationResult.Result;
             }

@@ -51,7 +51,7 @@ namespace Aras.Tools.TallaRia.Implementations.Commands
 
                 // The report is skipped when there is no framework key, because the report needs
                 // it.
-                if (getFrameworkKeyOperationResult.Status != OperationResultStatus.Success || string.IsNullOrEmpty(getFrameworkKeyOperationResult.Result))
+                if (getFrameworkKeyOperationResult.Status != StatusResult.Success || string.IsNullOrEmpty(getFrameworkKeyOperationResult.Result))
                 {
                     Logger.Instance.WriteLog.Warn(CommonResources.InnovatorFrameworkKeyNotFound);
                     return new OperationResult();

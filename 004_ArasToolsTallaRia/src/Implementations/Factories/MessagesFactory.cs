@@ -53,5 +53,10 @@ namespace Aras.Tools.TallaRia.Implementations.Factories
 		{
 			return _statusMessage;
 		}
+
+		public Message GetCurrentPackageMessage()
+		{
+			return _statusMessage;
+		}
 	}
 }
