@@ -109,7 +109,11 @@ namespace Aras.Tools.DorviLio
                 inputParameters.SystemProperties.PackageVersion.Value = onlinePackage.Version;
                 inputParameters.PackageDownloadUniformResourceLocator =
                     onlinePackage.DownloadUniformResourceLocator;
+                var backupCodeTree = inputParameters.BackupCodeTree;
+                var backupDb = inputParameters.BackupDb;
                 var isDownloaded = DownloadPackage(inputParameters, overwritePackage);
+                inputParameters.BackupCodeTree = backupCodeTree;
+                inputParameters.BackupDb = backupDb;
                 if (!isDownloaded)
                 {
                     ConsoleCmd.ShowError(CommonResources.PackageNotDownloadOrNotWorking);
@@ -274,9 +278,9 @@ namespace Aras.Tools.DorviLio
             var groupPackageItem = groupPackageses.FirstOrDefault(x => x.Name != null && x.Name.ToUpperInvariant() == name);
             if (groupPackageItem != null)
             {
-                // The newest version is taken by ordering Version with the default comparer and
+                // The newest version is taken by ordering Version by its numeric parts and
                 // keeping the last entry; null when the group has no packages.
-                return groupPackageItem.Packages.OrderBy(x => x.Version).LastOrDefault();
+                return groupPackageItem.Packages.OrderBy(x => System.Version.TryParse(x.Version, out var version) ? version : null).LastOrDefault();
             }
             return null;
         }

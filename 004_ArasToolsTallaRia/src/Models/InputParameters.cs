@@ -71,6 +71,7 @@ namespace Aras.Tools.TallaRia.Models
         /// <summary>
         /// Путь к конфигурационному файлу пакета
         /// </summary>
+        [Newtonsoft.Json.JsonProperty]
         internal string PackageConfigPath { get; set; }
 
         /// <summary>
