@@ -151,6 +151,40 @@ namespace Aras.Tests.Host
         }
 
         [Fact]
+        public void InstallRunsApplyAmlLanguagePackAndDBPatchTasks()
+        {
+            // The language code is the third path segment from the end of the pack's path (de).
+            string folder = Path.Combine(Workspace, "Colors", Version);
+            foreach (var (from, to) in new[] { ("LanguagePack", "de/Import"), ("DBUpdate", "db") })
+            {
+                string source = Path.Combine(AppContext.BaseDirectory, "SolutionUpgrade", "Data", from);
+                foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+                {
+                    string target = Path.Combine(folder, "imports", to, Path.GetRelativePath(source, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target));
+                    File.Copy(file, target);
+                }
+            }
+
+            File.WriteAllText(Path.Combine(folder, "package.config"), @"<package><info><name>Colors</name><version>1.0.0</version>
+<tool_minimal_version_required>1.0</tool_minimal_version_required></info><installation>
+<module id=""IS"" required_properties=""Innovator.URL|Innovator.DB|Innovator.Username|Innovator.Password"">
+<exec action=""applyaml""><AML><Item type=""List"" action=""add""><name>Colors</name><label>Colors</label></Item></AML></exec>
+<import_language_pack path=""${Package.Dir}/imports/de/Import/config.xml"" package=""com.example.colors.lp"" />
+<import_db_patch file=""${Package.Dir}/imports/db/DBUpdate.xml"" /></module></installation></package>");
+            var parameters = InstallParameters();
+            parameters.SystemProperties.PackageName.Value = "Colors";
+            parameters.SystemProperties.InnovatorUserName.Value = "root";
+
+            var result = Perform(parameters);
+
+            Assert.False(result.IsFail, result.ErrorMessage);
+            var list = Wrapper().ApplyAML("<AML><Item type='List' action='get'><name>Colors</name></Item></AML>");
+            Assert.Equal("Farben", list.dom.SelectSingleNode("//Item/label[lang('de')]")?.InnerText);
+            Assert.Equal("2", Wrapper().GetVariableValueByNameVariable("SampleSetting"));
+        }
+
+        [Fact]
         public void RestorePutsTheCodeTreeBackAfterAnInterruptedInstall()
         {
             // The module step of an install that never reached its end leaves its restore point,
