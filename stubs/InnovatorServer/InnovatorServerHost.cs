@@ -10,24 +10,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Security;
 using System.Text;
-using System.Threading;
 using System.Xml;
 
 namespace InnovatorServer
 {
-    public class InnovatorServerHost
+    public class InnovatorServerHost : Stubs.LoopbackHttpHost
     {
         private const string SoapNamespace = "http://schemas.xmlsoap.org/soap/envelope/";
         private const string EndPoint = "/Server/InnovatorServer.aspx";
 
         private readonly Dictionary<string, AmlStore> _stores = new Dictionary<string, AmlStore>(StringComparer.OrdinalIgnoreCase);
-        private HttpListener _listener;
-
-        public int Port { get; private set; }
-
         /// <summary>The URL to give the client library as the server URL.</summary>
         public string Url => $"http://127.0.0.1:{Port}/InnovatorServer";
 
@@ -52,48 +46,10 @@ namespace InnovatorServer
                 _stores[database] = new AmlStore(seed);
             }
 
-            Port = port != 0 ? port : FreePort();
-            _listener = new HttpListener();
-            _listener.Prefixes.Add($"http://127.0.0.1:{Port}/");
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
+            StartListening(port);
         }
 
-        public void Stop()
-        {
-            _listener?.Close();
-            _listener = null;
-        }
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private void Listen()
-        {
-            HttpListener listener = _listener;
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception ex) when (ex is HttpListenerException || ex is ObjectDisposedException || ex is InvalidOperationException)
-                {
-                    return;
-                }
-
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             string answer;
             int status = 200;

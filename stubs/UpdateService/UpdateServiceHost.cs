@@ -13,24 +13,18 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
-using System.Threading;
 using System.Xml;
 
 namespace UpdateService
 {
-    public class UpdateServiceHost
+    public class UpdateServiceHost : Stubs.LoopbackHttpHost
     {
         internal const string Refusal = "A subscription key is required. This service has no subscriptions: the key is refused.";
 
         private readonly Dictionary<string, byte[]> _zips = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
         private readonly List<Dictionary<string, string>> _packages = new List<Dictionary<string, string>>();
-        private HttpListener _listener;
-
-        public int Port { get; private set; }
-
         /// <summary>The URL to give the client as the setting QuameVanServiceUrl.</summary>
         public string Url => $"http://127.0.0.1:{Port}/";
 
@@ -56,17 +50,7 @@ namespace UpdateService
                 AddPackage(File.ReadAllBytes(zip));
             }
 
-            Port = port != 0 ? port : FreePort();
-            _listener = new HttpListener();
-            _listener.Prefixes.Add(Url);
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
-        }
-
-        public void Stop()
-        {
-            _listener?.Close();
-            _listener = null;
+            StartListening(port);
         }
 
         private void AddPackage(byte[] zip)
@@ -108,35 +92,7 @@ namespace UpdateService
             });
         }
 
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private void Listen()
-        {
-            HttpListener listener = _listener;
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = listener.GetContext();
-                }
-                catch (Exception ex) when (ex is HttpListenerException || ex is ObjectDisposedException || ex is InvalidOperationException)
-                {
-                    return;
-                }
-
-                ThreadPool.QueueUserWorkItem(_ => Handle(context));
-            }
-        }
-
-        private void Handle(HttpListenerContext context)
+        protected override void Handle(HttpListenerContext context)
         {
             HttpListenerRequest request = context.Request;
             string path = request.Url.AbsolutePath.TrimEnd('/');
