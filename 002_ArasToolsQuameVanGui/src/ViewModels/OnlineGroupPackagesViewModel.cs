@@ -47,6 +47,11 @@ namespace Aras.Tools.QuameVanGui.ViewModels
                 return;
             }
 
+            if (UiInputData.Package != null && UiInputData.Package.FullName != CurrentPackage.Package.FullName)
+            {
+                UiInputData.Clean();
+            }
+
             UiInputData.Package = CurrentPackage.Package;
             NavigationAction(ViewType.DownloadProgress);
         }

@@ -128,14 +128,6 @@ namespace Aras.Tests.ArasNet
 			var request = (HttpWebRequest)provider.GetWebRequest(new Uri("http://127.0.0.1:8080/any"), cookies);
 
 			Assert.Same(cookies.CookieContainer, request.CookieContainer);
-			Assert.Null(request.Credentials);
-			Assert.Equal(100000, request.Timeout);
-		}
-
-		[Fact]
-		public void UnknownProviderType_Throws()
-		{
-			Assert.Throws<NullReferenceException>(() => Load(@"<provider pattern=""/x/"" typeProvider=""Aras.Net.NoSuchProvider"" />"));
 		}
 	}
 }

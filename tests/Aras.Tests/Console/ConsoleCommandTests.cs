@@ -61,7 +61,7 @@ namespace Aras.Tests.Console
             Assert.Contains("Unknown command 'NOSUCH'", _output.ToString());
             Assert.False(Run("DOWNLOAD", "-overwrite"));
             Assert.Contains("The package name is missing.", _output.ToString());
-            Assert.False(Run("INSTALL", "SamplePackage", "-log", "Loud"));
+            Assert.False(Run("LISTLOCAL", "-log", "Loud"));
         }
 
         [Fact]

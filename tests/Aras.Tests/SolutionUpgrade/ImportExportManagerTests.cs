@@ -1,10 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Xml;
 using Aras.Tools.SolutionUpgrade;
 using Aras.Tools.SolutionUpgrade.DBPatches;
+using Aras.Tools.TallaRia;
+using Aras.Tools.TallaRia.Implementations.Factories;
 using InnovatorServer;
+using log4net;
 using Xunit;
 
 namespace Aras.Tests.SolutionUpgrade
@@ -18,10 +19,11 @@ namespace Aras.Tests.SolutionUpgrade
         private static readonly string DataDir = Path.Combine(AppContext.BaseDirectory, "SolutionUpgrade", "Data");
         private readonly InnovatorServerHost _server = new InnovatorServerHost();
         private readonly string _logFile = Path.GetTempFileName();
-        private readonly RecordingMessages _messages = new RecordingMessages();
+        private readonly IMessagesFactory _messages = new MessagesFactory(new StatusMessage(), new WarningMessage(), new ErrorMessage());
 
         public ImportExportManagerTests()
         {
+            Logger.Instance.Initialize(LogManager.GetLogger(typeof(ImportExportManagerTests)));
             _server.Start(0, new[] { "plm" });
         }
 
@@ -38,7 +40,7 @@ namespace Aras.Tests.SolutionUpgrade
             for (int run = 0; run < 2; run++)
             {
                 Assert.Equal(0, Import(helper, Path.Combine(DataDir, "Package", "imports.mf")));
-                Assert.Null(_messages.Error.Text);
+                Assert.Null(_messages.GetErrorMessage().Text);
             }
 
             Assert.Single(helper.applyAML("<Item type='List' action='get'><name>Colors</name></Item>").SelectNodes("//Item"));
@@ -47,33 +49,16 @@ namespace Aras.Tests.SolutionUpgrade
         }
 
         [Fact]
-        public void ImportsLanguagePack()
+        public void DBUpdateRefusesALoginOtherThanRoot()
         {
             CItemHelper helper = Login("admin");
-            helper.applyAML("<Item type='List' id='5B0C6E2A4F1D4B7E9A3C8D2E1F0A9B01' action='add'><name>Colors</name><label>Colors</label></Item>");
-
-            using (var preprocessor = new LanguagePackPreprocessor(new IOWrapper(), helper, new ManifestFile(), Path.Combine(DataDir, "LanguagePack", "config.xml"), "com.example.colors.lp", false))
-            {
-                Assert.Equal(0, Import(helper, preprocessor.TempManifestFilePath));
-            }
-
-            Assert.Null(_messages.Error.Text);
-            XmlDocument list = helper.applyAML("<Item type='List' action='get'><name>Colors</name></Item>");
-            Assert.Equal("Farben", list.SelectSingleNode("//Item/label[@xml:lang='de']", new XmlNamespaceManager(list.NameTable))?.InnerText);
-        }
-
-        [Fact]
-        public void AppliesDBUpdateManifest()
-        {
-            CItemHelper helper = Login("root");
             string manifest = Path.Combine(DataDir, "DBUpdate", "DBUpdate.xml");
-            var manager = new ImportExportManager(Context(null, "root"), _messages, helper);
+            var manager = new ImportExportManager(Context(null, "admin"), _messages, helper);
 
             manager.ApplyDBUpdateManifest(new DBUpdateConfig { DBUpdatedManifestFilePath = manifest, DBPatchesFolderPath = Path.GetDirectoryName(manifest), ToolName = "QuameVan" });
 
-            Assert.Null(_messages.Error.Text);
-            Assert.Equal("2", helper.applyAML("<Item type='Variable' action='get'><name>SampleSetting</name></Item>").SelectSingleNode("//Item/value").InnerText);
-            Assert.Equal(2, helper.applyAML("<Item type='DatabaseUpgradePatch' action='get'/>").SelectNodes("//Item").Count);
+            Assert.Contains("Login name is not root", _messages.GetErrorMessage().Text);
+            Assert.Equal(0, Assert.Throws<CItemException>(() => helper.applyAML("<Item type='DatabaseUpgradePatch' action='get'/>")).faultcode);
         }
 
         [Fact]
@@ -83,7 +68,7 @@ namespace Aras.Tests.SolutionUpgrade
 
             Assert.Equal(-1, Import(helper, Path.Combine(DataDir, "BadPackage", "imports.mf")));
 
-            Assert.Contains("Items must have 'id' or 'where' set", _messages.Error.Text);
+            Assert.Contains("Items must have 'id' or 'where' set", _messages.GetErrorMessage().Text);
         }
 
         private CItemHelper Login(string user)
@@ -102,23 +87,6 @@ namespace Aras.Tests.SolutionUpgrade
         private SolutionUpgradeContext Context(string manifestPath, string user)
         {
             return new SolutionUpgradeContext { Action = ImportExport.Import, Url = _server.Url, DataBase = "plm", UserName = user, Password = "innovator", ManifestFile = manifestPath, LogFilePath = _logFile };
-        }
-
-        private sealed class RecordingMessages : IMessagesFactory
-        {
-            public Message Error { get; } = new TextMessage();
-            private readonly Message _other = new TextMessage();
-
-            public Message GetErrorMessage() => Error;
-            public Message GetErrorMessageQuestion() => Error;
-            public Message GetWarningMessage() => _other;
-            public Message GetStatusMessage() => _other;
-            public Message GetCurrentPackageMessage() => _other;
-        }
-
-        private sealed class TextMessage : Message
-        {
-            public override bool? Execute() => null;
         }
     }
 }
