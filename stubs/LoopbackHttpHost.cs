@@ -29,6 +29,19 @@ namespace Stubs
             _listener = null;
         }
 
+        /// <summary>Serves until Ctrl+C, then stops.</summary>
+        public void RunUntilCancelled()
+        {
+            var stopped = new ManualResetEventSlim();
+            Console.CancelKeyPress += (sender, e) =>
+            {
+                e.Cancel = true;
+                stopped.Set();
+            };
+            stopped.Wait();
+            Stop();
+        }
+
         protected abstract void Handle(HttpListenerContext context);
 
         private static int FreePort()

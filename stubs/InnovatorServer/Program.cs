@@ -3,7 +3,6 @@
 // Serves on 127.0.0.1:N until stopped (Ctrl+C). Without --db the one database is "plm".
 using System;
 using System.Collections.Generic;
-using System.Threading;
 
 namespace InnovatorServer
 {
@@ -41,14 +40,7 @@ namespace InnovatorServer
             var host = new InnovatorServerHost();
             host.Start(port, databases, seedFile);
             Console.WriteLine($"InnovatorServer listening: use {host.Url} (databases: {string.Join(", ", databases)})");
-            var stopped = new ManualResetEventSlim();
-            Console.CancelKeyPress += (sender, e) =>
-            {
-                e.Cancel = true;
-                stopped.Set();
-            };
-            stopped.Wait();
-            host.Stop();
+            host.RunUntilCancelled();
             return 0;
         }
     }

@@ -4,7 +4,6 @@
 // shipped in Packages/ beside the program.
 using System;
 using System.IO;
-using System.Threading;
 
 namespace UpdateService
 {
@@ -33,14 +32,7 @@ namespace UpdateService
             var host = new UpdateServiceHost();
             host.Start(port, packagesFolder);
             Console.WriteLine($"UpdateService listening: set QuameVanServiceUrl to {host.Url} ({host.PackageCount} packages from {packagesFolder})");
-            var stopped = new ManualResetEventSlim();
-            Console.CancelKeyPress += (sender, e) =>
-            {
-                e.Cancel = true;
-                stopped.Set();
-            };
-            stopped.Wait();
-            host.Stop();
+            host.RunUntilCancelled();
             return 0;
         }
     }
