@@ -265,7 +265,6 @@ public class ApplicationRequestProvider
     private bool _disposedValue;
     private const RegexOptions Options = RegexOptions.IgnoreCase;
     private readonly IList<IProvider> _providers;
-    private ObjectActivator<IRequestProvider> _createdActivator;
     private readonly IRequestProviderFactory _requestProviderFactory;
     private readonly ClientCertificateProvider _clientCertificateProvider;
     private IRequestProviderSection _sectionReqProvider;
@@ -305,13 +304,16 @@ public class ApplicationRequestProvider
         _sectionReqProvider = (IRequestProviderSection)configurationManager.GetSection("Aras/Net/RequestProvider");
         // The list is cleared before GetProviders runs. If GetProviders then throws, the instance
         // is left with no providers, and every lookup throws.
-        _providers.Clear();
-        // Cached certificates are keyed by pattern, so they are dropped and disposed because the
-        // patterns may now point to different settings.
-        _clientCertificateProvider.ClearClientCertificateCache();
-        foreach (var provider in DataProvider.GetProviders(_sectionReqProvider))
+        lock (_providers)
         {
-            _providers.Add(provider);
+            _providers.Clear();
+            // Cached certificates are keyed by pattern, so they are dropped and disposed because the
+            // patterns may now point to different settings.
+            _clientCertificateProvider.ClearClientCertificateCache();
+            foreach (var provider in DataProvider.GetProviders(_sectionReqProvider))
+            {
+                _providers.Add(provider);
+            }
         }
         SetupTcpKeepAliveBehavior(_sectionReqProvider);
     }
@@ -494,13 +496,12 @@ public class ApplicationRequestProvider
             tcpKeepAliveSettings: tcpKeepAliveProvider,
             headersSettings: headersSettings);
 
-        // The delegate is stored in a field that every call shares, so concurrent calls on one
-        // instance write to the same field.
-        _createdActivator = DataProvider.DictCompiledInstance.TryGetValue(provider.TypeProvider, out _createdActivator) ? _createdActivator : null;
+        // The delegate is kept in a local, so concurrent calls on one instance each use their own.
+        var createdActivator = DataProvider.DictCompiledInstance.TryGetValue(provider.TypeProvider, out var activator) ? activator : null;
 
-        if (_createdActivator != null)
+        if (createdActivator != null)
         {
-            return _createdActivator(requestProviderContext);
+            return createdActivator(requestProviderContext);
         }
 
         // This is reached when the matched provider's type had no constructor taking
@@ -510,15 +511,18 @@ public class ApplicationRequestProvider
 
     IProvider IRequestProviderFactory.GetProviderForUri(Uri requestUri)
     {
-        foreach (var provider in _providers)
+        lock (_providers)
         {
-            var pattern = provider.Pattern;
-
-            // The first provider in list order whose pattern matches wins. Matching ignores case
-            // and is not anchored. A null URI is matched as an empty string.
-            if (Regex.Match(requestUri?.ToString() ?? string.Empty, pattern, Options).Success)
+            foreach (var provider in _providers)
             {
-                return provider;
+                var pattern = provider.Pattern;
+
+                // The first provider in list order whose pattern matches wins. Matching ignores case
+                // and is not anchored. A null URI is matched as an empty string.
+                if (Regex.Match(requestUri?.ToString() ?? string.Empty, pattern, Options).Success)
+                {
+                    return provider;
+                }
             }
         }
 

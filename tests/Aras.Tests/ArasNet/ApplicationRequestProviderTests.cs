@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using System.Threading;
 using System.Threading.Tasks;
 using Aras.Net;
 using Xunit;
@@ -117,6 +118,38 @@ namespace Aras.Tests.ArasNet
 			Assert.Equal(certificate.Thumbprint, loaded.Thumbprint);
 			Assert.True(loaded.HasPrivateKey);
 			Assert.Null(provider.GetClientCertificate(new Uri("https://127.0.0.1/other")));
+		}
+
+		public sealed class NullRequestProvider : IRequestProvider
+		{
+			public NullRequestProvider(IRequestProviderContext context) { }
+			public WebRequest GetWebRequest(Uri requestUri) => null;
+			public WebRequest GetWebRequest(WebRequest origin) => null;
+			public HttpClientHandler GetWebRequestHandler(Uri requestUri) => null;
+			public HttpMessageHandler GetHttpMessageHandler(HttpMessageHandler handler) => null;
+		}
+
+		[Fact]
+		public void ConcurrentRequests_EachGetTheirPatternsProviderType()
+		{
+			using var provider = Load($@"<provider pattern=""/null/"" typeProvider=""{typeof(NullRequestProvider).AssemblyQualifiedName}"" />");
+			var cookies = new Cookies();
+
+			var wrong = 0;
+			var until = DateTime.UtcNow.AddSeconds(2);
+			Parallel.For(0, Environment.ProcessorCount * 2, _ =>
+			{
+				for (var i = 0; DateTime.UtcNow < until; i++)
+				{
+					var request = provider.GetWebRequest(new Uri(i % 2 == 0 ? "http://127.0.0.1/null/a" : "http://127.0.0.1/plain/a"), cookies);
+					if ((request == null) != (i % 2 == 0))
+					{
+						Interlocked.Increment(ref wrong);
+					}
+				}
+			});
+
+			Assert.Equal(0, wrong);
 		}
 
 		[Fact]
