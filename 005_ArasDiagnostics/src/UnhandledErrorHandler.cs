@@ -128,7 +128,7 @@ namespace Aras.Diagnostics
                 if (versionInfo != null)
                 {
                     productName = versionInfo.ProductName;
-                    productVersion = versionInfo.FileVersion.Trim();
+                    productVersion = versionInfo.FileVersion?.Trim();
                 }
             }
 
@@ -142,10 +142,9 @@ namespace Aras.Diagnostics
 			sb.AppendLine("Culture:     " + System.Threading.Thread.CurrentThread.CurrentCulture.Name);
 			sb.AppendLine();
 			sb.AppendLine("Assembly location:  " + AppDomain.CurrentDomain.BaseDirectory);
-			// TargetSite is null for an exception that was never thrown, and then this line
-			// throws.
-			sb.AppendLine("Assembly full name: " + e.TargetSite.Module.Assembly.FullName);
-			sb.AppendLine("Assembly version:   " + e.TargetSite.Module.Assembly.GetName().Version);
+			// TargetSite is null for an exception that was never thrown; both lines are then left empty.
+			sb.AppendLine("Assembly full name: " + e.TargetSite?.Module.Assembly.FullName);
+			sb.AppendLine("Assembly version:   " + e.TargetSite?.Module.Assembly.GetName().Version);
 
 			sb.Append(GetExceptionInfo(e));
 
