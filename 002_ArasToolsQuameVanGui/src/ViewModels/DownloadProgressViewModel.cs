@@ -30,6 +30,7 @@ namespace Aras.Tools.QuameVanGui.ViewModels {
     private CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
     private readonly object _cancellationLock = new object();
     private volatile bool _cancelRequested;
+    private readonly Task _downloadTask;
 
     public DownloadProgressViewModel(Action<string> navigationAction, UiInputData uiInputData)
       : base(CommonResources.TitleForDownloadWindow.GetStringByFormat(CommonResources.NameProject)) {
@@ -43,7 +44,7 @@ namespace Aras.Tools.QuameVanGui.ViewModels {
 
       // Download runs on a thread-pool task so the constructor returns and the screen can show at
       // once. Its property setters therefore raise change notifications from a background thread.
-      Task.Factory.StartNew(() => {
+      _downloadTask = Task.Factory.StartNew(() => {
         Download();
       });
     }
@@ -160,10 +161,11 @@ namespace Aras.Tools.QuameVanGui.ViewModels {
             lock (_cancellationLock) {
               _cancellationTokenSource?.Cancel();
             }
+            // Cleanup reuses the download's input parameters, so it waits for the download to stop.
+            Task.WaitAny(_downloadTask);
             this._inputPropertyPackage.ActionType = ActionType.Cleanup;
             // Cleanup gets CancellationToken.None because the shared token has just been
-            // cancelled. It reuses the same input parameters, so only ActionType changes from the
-            // download run.
+            // cancelled. Only ActionType changes from the download run.
             this._packageManager.PerformAction(this._inputPropertyPackage, CancellationToken.None);
           }
           catch (Exception ex) {
@@ -219,7 +221,8 @@ namespace Aras.Tools.QuameVanGui.ViewModels {
             }
 
           this.OnSuccess();
-          Logger.Log.Info(CoreResources.OperationSucceeded.GetStringByFormat(this._inputPropertyPackage.ActionType));
+          if (CanInstallPackage)
+            Logger.Log.Info(CoreResources.OperationSucceeded.GetStringByFormat(this._inputPropertyPackage.ActionType));
         }
       }
       catch (OperationCanceledException) {

@@ -37,6 +37,7 @@ namespace Aras.Tools.QuameVanGui.ViewModels
         private CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
         private readonly object _cancellationLock = new object();
         private volatile bool _cancelRequested;
+        private readonly Task _downloadTask;
 
         public SubscriberDownloadProgressViewModel(Action<string> navigationAction, UiInputData uiInputData)
             : base(CommonResources.TitleForDownloadWindow.GetStringByFormat(CommonResources.NameProject))
@@ -56,7 +57,7 @@ namespace Aras.Tools.QuameVanGui.ViewModels
 
             // Download runs off the UI thread. Property changes are raised from that thread, and
             // only the error box is marshalled to the dispatcher.
-            Task.Factory.StartNew(() =>
+            _downloadTask = Task.Factory.StartNew(() =>
             {
                 Download();
             });
@@ -215,6 +216,9 @@ namespace Aras.Tools.QuameVanGui.ViewModels
                             _cancellationTokenSource?.Cancel();
                         }
 
+                        // The cancel action reuses the download's request, so it waits for the
+                        // download to stop first.
+                        Task.WaitAny(_downloadTask);
                         _inputPropertyPackage.ActionType = ActionType.CancelDownload;
                         // Passes CancellationToken.None so the cancel action is not stopped by the
                         // token that was just cancelled.
@@ -296,7 +300,8 @@ namespace Aras.Tools.QuameVanGui.ViewModels
                 }
                 OnSuccess();
 
-                Logger.Log.Info(ResourcesCore.OperationSucceeded.GetStringByFormat(_inputPropertyPackage.ActionType));
+                if (CanInstallPackage)
+                    Logger.Log.Info(ResourcesCore.OperationSucceeded.GetStringByFormat(_inputPropertyPackage.ActionType));
             }
             catch (ThreadAbortException)
             {
