@@ -148,9 +148,8 @@ namespace Aras.Tools.SolutionUpgrade
                     // path. For them the AML itself is never applied, even outside batch mode.
                     if (string.Equals("source_id", keyedName, StringComparison.Ordinal) || string.Equals("related_id", keyedName, StringComparison.Ordinal))
                     {
-                        // Only the children of the document's first child are scanned for
-                        // localized values.
-                        SetLocalizedValueViaApplySqlRequest(itemInXml.FirstChild.ChildNodes, p.getID());
+                        // Only the children of the root item are scanned for localized values.
+                        SetLocalizedValueViaApplySqlRequest(rootElem.ChildNodes, p.getID());
                         return;
                     }
                 }

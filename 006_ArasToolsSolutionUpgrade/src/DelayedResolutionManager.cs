@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Security;
 using System.Xml;
 
 namespace Aras.Tools.SolutionUpgrade
@@ -206,7 +207,7 @@ namespace Aras.Tools.SolutionUpgrade
         string delayedAMLItem = "<Item type='" + sourceitem.GetAttribute("type") + "'";
         //if this is an aliasItem element.
         if (!sourceitem.HasAttribute("id") && sourceitem.HasAttribute("where"))
-          delayedAMLItem += " where='" + sourceitem.GetAttribute("where") + "'";
+          delayedAMLItem += " where='" + SecurityElement.Escape(sourceitem.GetAttribute("where")) + "'";
         //if this is a normal item element
         else
           delayedAMLItem += " id='" + sourceitem.GetAttribute("id") + "'";
@@ -255,7 +256,7 @@ namespace Aras.Tools.SolutionUpgrade
         string delayedAMLItem = "<Item type='" + sourceitem.Attributes["type"].Value + "'";
         //if this is an aliasItem element.
         if (sourceitem.Attributes["id"] == null && sourceitem.Attributes["where"] != null)
-          delayedAMLItem += " where='" + sourceitem.Attributes["where"]?.Value + "'";
+          delayedAMLItem += " where='" + SecurityElement.Escape(sourceitem.Attributes["where"]?.Value) + "'";
         //if this is a normal item element
         else
           delayedAMLItem += " id='" + sourceitem.Attributes["id"].Value + "'";
@@ -310,7 +311,7 @@ namespace Aras.Tools.SolutionUpgrade
         string id = relItem.GetAttribute("id");
         // Falls back to the Property's where clause when it has no id.
         string whereClause = string.IsNullOrEmpty(id)
-          ? "where=\"" + relItem.GetAttribute("where") + "\""
+          ? "where=\"" + SecurityElement.Escape(relItem.GetAttribute("where")) + "\""
           : "id='" + id + "'";
 
         //build a property item

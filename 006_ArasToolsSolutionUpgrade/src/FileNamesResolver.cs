@@ -212,10 +212,15 @@ namespace Aras.Tools.SolutionUpgrade
             }
             else if (segment == "..")
             {
-                // Parent directory - move up only if we have resolved segments to remove
-                if (resolvedSegments.Count > 0)
+                // Parent directory - drop the last resolved segment, or keep the step when there is
+                // none to drop, so a relative path can lead above its base
+                if (resolvedSegments.Count > 0 && resolvedSegments[resolvedSegments.Count - 1] != "..")
                 {
                     resolvedSegments.RemoveAt(resolvedSegments.Count - 1);
+                }
+                else
+                {
+                    resolvedSegments.Add(segment);
                 }
                 currentPath = Path.GetDirectoryName(currentPath);
                 return !string.IsNullOrEmpty(currentPath);

@@ -292,7 +292,7 @@ namespace Aras.Tools.SolutionUpgrade
         public StreamReader NewStreamReader(string path, Encoding encoding)
         {
             var normalizedLongPath = NormalizeLongPath(path);
-            return new StreamReader(normalizedLongPath, encoding);
+            return new StreamReader(ResolvePathWithLogging(normalizedLongPath, "NewStreamReader"), encoding);
         }
 
         public FileStream NewFileStream(string path, FileMode mode)

@@ -49,7 +49,16 @@ namespace Aras.Tools.SolutionUpgrade
       }
 
       this.LPDebug = LPDebug;
-      CopyToTempDirectory(LPPath, LPPackage);
+      try
+      {
+        CopyToTempDirectory(LPPath, LPPackage);
+      }
+      catch
+      {
+        // No instance reaches the caller, so the temporary folder is removed here.
+        Dispose();
+        throw;
+      }
     }
 
     /// <summary>

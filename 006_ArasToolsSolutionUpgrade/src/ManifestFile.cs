@@ -18,6 +18,8 @@ namespace Aras.Tools.SolutionUpgrade
   {
     private readonly IIOWrapper iOWrapper;
     private XmlDocument _doc;
+    // Packages whose dependencies MoveToOrderedList is walking at the moment.
+    private readonly ArrayList _packagesBeingMoved = new ArrayList();
     //Creates a new import manifest xml document
     public ManifestFile()
     {
@@ -310,9 +312,10 @@ namespace Aras.Tools.SolutionUpgrade
     private void MoveToOrderedList(string startingPkg, string pkg, IDictionary ipkgs, IList result, XmlNode dbPackages, IList warnings)
     {
       if (result.Contains(pkg)) return;
-      // Reaching the starting package again means a cycle. It is reported and the walk stops, so
-      // recursion ends; the starting package is still added by the caller.
-      if (pkg == startingPkg)
+      // Reaching the starting package, or a package whose dependencies are being walked, again
+      // means a cycle. It is reported and the walk stops, so recursion ends; the package is still
+      // added by its caller.
+      if (pkg == startingPkg || _packagesBeingMoved.Contains(pkg))
       {
         warnings.Add(ResourceManager.ResourceManagerInstance.GetMessage("ThereIsACircularDependencyOnPackagePackageName", pkg));
         return;
@@ -320,12 +323,12 @@ namespace Aras.Tools.SolutionUpgrade
       //If the package exists in the import list, move its dependencies up the list
       if (ipkgs.Contains(pkg))
       {
-        // Only cycles that come back to startingPkg are caught. A cycle among other packages, such
-        // as A to B to A found while placing C, recurses without end.
+        _packagesBeingMoved.Add(pkg);
         foreach (XmlNode dependency in GetPackageNode(pkg).SelectNodes("dependson"))
         {
           MoveToOrderedList(startingPkg, dependency.Attributes["name"].Value, ipkgs, result, dbPackages, warnings);
         }
+        _packagesBeingMoved.Remove(pkg);
         result.Add(pkg);
       }
       //Else, the package does not exist in the import list, check the database

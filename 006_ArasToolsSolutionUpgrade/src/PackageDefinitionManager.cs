@@ -3,6 +3,7 @@ using System;
 using System.Xml;
 using System.Globalization;
 using System.Collections;
+using System.Security;
 
 namespace Aras.Tools.SolutionUpgrade
 {
@@ -175,8 +176,7 @@ namespace Aras.Tools.SolutionUpgrade
       }
     }
     /// <summary>
-    /// Returns the id of the existing or new PackageDependsOn, or "" when a non-zero fault leaves
-    /// doc null.
+    /// Returns the id of the existing or new PackageDependsOn; a non-zero fault is rethrown.
     /// </summary>
     private string AddDependsOn(string packageName)
     {
@@ -193,7 +193,6 @@ namespace Aras.Tools.SolutionUpgrade
       }
       catch (CItemException citEx)
       {
-        // A non-zero fault is not rethrown; the method returns "".
         if (citEx.faultcode == 0)
         {
           query = string.Format(CultureInfo.InvariantCulture,
@@ -205,6 +204,8 @@ namespace Aras.Tools.SolutionUpgrade
               + "</Item>", packageName, _packageDefinitionId);
           doc = _itemHelper.applyAML(query);
         }
+        else
+          throw;
       }
       if (doc == null)
         return "";
@@ -224,14 +225,14 @@ namespace Aras.Tools.SolutionUpgrade
         }
         else
         {
-          // Looks up by the referenced element's own id, not by element_id under this dependson.
-          // Any successful get therefore skips the add.
+          // Looks up the element by element_id under this dependson; a successful get skips the
+          // add.
           string query = string.Format(CultureInfo.InvariantCulture,
             "<Item type='PackageReferencedElement' "
             + "action='get' "
             + "select='id'>"
-            + "<id>{0}</id>"
-            + "</Item>", item.idName);
+            + "<element_id>{0}</element_id><source_id>{1}</source_id>"
+            + "</Item>", item.idName, depId);
           try
           {
             _itemHelper.applyAML(query);
@@ -246,7 +247,7 @@ namespace Aras.Tools.SolutionUpgrade
               "<Item type='PackageReferencedElement' action='add' doGetItem='0'>" +
               "<element_id>{0}</element_id><element_type>{1}</element_type>" +
               "<element_description>{2}</element_description>" +
-              "<source_id>{3}</source_id></Item>", item.idName, item.typeName, item.keyedName, depId);
+              "<source_id>{3}</source_id></Item>", item.idName, item.typeName, SecurityElement.Escape(item.keyedName), depId);
               _itemHelper.applyAML(query);
             }
           }

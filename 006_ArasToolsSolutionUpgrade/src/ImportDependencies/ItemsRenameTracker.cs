@@ -79,9 +79,8 @@ namespace Aras.Tools.SolutionUpgrade.ImportDependencies
 
             foreach (XmlNode node in nodes)
             {
-                // This reads the type attribute of the matched element itself, not of its child
-                // Item.
-                var itemType = node.Attributes?["type"]?.Value; 
+                // The type is that of the child Item the property refers to.
+                var itemType = node.SelectSingleNode("Item/@type")?.Value;
                 if (node.HasChildNodes && node.ChildNodes.Count == 1)
                 {
                     var itemName = node.ChildNodes[0].InnerText;

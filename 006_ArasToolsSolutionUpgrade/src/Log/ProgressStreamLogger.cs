@@ -51,14 +51,15 @@ namespace Aras.Tools.SolutionUpgrade.Log
         }
 
         /// <summary>
-        /// After cancelling, the remaining lines are drained on the caller's thread so that queued
-        /// output is not lost.
+        /// After cancelling and waiting for the background task to stop, the remaining lines are
+        /// drained on the caller's thread so that queued output is not lost.
         /// </summary>
         public void Complete()
         {
             if(task == null) return;
 
             cancellationTokenSource.Cancel();
+            Task.WaitAny(task);
             task = null;
 
             while (true)
@@ -71,6 +72,8 @@ namespace Aras.Tools.SolutionUpgrade.Log
 
         public void Dispose()
         {
+            // Stops a background task that Complete never stopped.
+            if (!cancellationTokenSource.IsCancellationRequested) cancellationTokenSource.Cancel();
             cancellationTokenSource?.Dispose();
         }
     }
