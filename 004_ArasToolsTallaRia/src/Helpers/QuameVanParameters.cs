@@ -156,7 +156,8 @@ namespace Aras.Tools.TallaRia.Helpers
                     }
                     else if (languageCheckingResult.Status == StatusResult.Warning)
                     {
-                        result.Status = StatusResult.Warning;
+                        // A warning does not lift a failure found above.
+                        result.Status = result.IsFail ? StatusResult.Fail : StatusResult.Warning;
                         result.AddWarningMessage(languageCheckingResult.WarningMessages);
                     }
 

@@ -182,9 +182,8 @@ namespace Aras.Tools.TallaRia.Implementations
 			string xml = "<?xml version=\"1.0\" encoding=\"utf-8\" ?><package ref=\"{0}\" />".GetStringByFormat(System.Security.SecurityElement.Escape(package.ConfigPath));
 
 			string refPath = Path.Combine(packageNewPath, "package.ref");
-			// An existing reference file is never rewritten, even when overwriting is on; the
-			// result is re-read from whichever reference file is present.
-			if (!FileManager.FileExists(refPath))
+			// An existing reference file is rewritten only when overwriting is on.
+			if (!FileManager.FileExists(refPath) || overwritePackageRef)
 			{
 				XmlService.CreateXmlFile(refPath, xml);
 			}
@@ -205,9 +204,8 @@ namespace Aras.Tools.TallaRia.Implementations
 		{ 
 			get 
 			{ 
-				// This is null until PackageList has been read at least once, since only that
-				// getter sets it.
-				return BrokenPackages.Any(); 
+				// BrokenPackages is null until PackageList has been read, and reading it sets it.
+				return BrokenPackages?.Any() ?? PackageList.Any(p => p.IsBroken); 
 			} 
 		}
 

@@ -121,10 +121,11 @@ namespace Aras.Tools.TallaRia.Implementations
             {
                 string currentLine = lineInConfig;
                 currentLine = ReplaceResourceIntoLine(currentLine, resources);
-                resultString.Append(currentLine);
+                resultString.Append(currentLine).Append('\n');
             }
 
-            return resultString.ToString();
+            // Drops the line break added after the last line.
+            return resultString.ToString(0, resultString.Length - 1);
         }
 
         private static string ReplaceValueIntoLine(string lineResult, IList<KeyValuePair<string, PropertyModel>> properties)
@@ -312,12 +313,18 @@ namespace Aras.Tools.TallaRia.Implementations
                 return str;
             }
 
-            str = str.UnescapeXmlCodes();
-            str = str.ReplaceQuotesToDoubleQuotes();
-            str = str.ReplaceBackSlashToForwardSlash();
-            str = str.ReplaceLineBreaks();
-
-            return str;
+            // Quoted text becomes a C# string literal with its quotes escaped, so a quote that a value
+            // brings in cannot end the literal; the text between literals is code.
+            return Regex.Replace(str, "'[^']*'|\"[^\"]*\"|[^'\"]+|.", part =>
+            {
+                var isLiteral = part.Length > 1 && (part.Value[0] == '\'' || part.Value[0] == '"');
+                var text = isLiteral ? part.Value.Substring(1, part.Length - 2) : part.Value;
+                text = text.UnescapeXmlCodes();
+                text = isLiteral ? text : text.ReplaceQuotesToDoubleQuotes();
+                text = text.ReplaceBackSlashToForwardSlash();
+                text = text.ReplaceLineBreaks();
+                return isLiteral ? "\"" + text.Replace("'", "\\u0027").Replace("\"", "\\u0022") + "\"" : text;
+            });
         }
 
         private static string ReorganizationStringAfterPerform(string str)

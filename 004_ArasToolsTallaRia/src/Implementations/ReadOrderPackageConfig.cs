@@ -137,7 +137,8 @@ namespace Aras.Tools.TallaRia.Implementations
 			{
 				var modulesForExclude = installationNode
 					.SelectNodes(string.Format(CultureInfo.InvariantCulture, "/descendant-or-self::node()/module[@id!='{0}']", includeModuleId));				
-				foreach (XmlElement module in modulesForExclude)
+				// The node list holds only while the document is unchanged, so it is copied first.
+				foreach (XmlElement module in modulesForExclude.Cast<XmlElement>().ToList())
 				{
 					installationNode.RemoveChild(module); 
 				}

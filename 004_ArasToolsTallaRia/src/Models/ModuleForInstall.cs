@@ -34,9 +34,7 @@ namespace Aras.Tools.TallaRia.Models
         public void SetProperties(IList<PropertyModel> requiredProperties, IList<PropertyModel> optionalProperties)
         {
             RequiredPropertiesHashSet = new HashSet<PropertyModel>(requiredProperties, new PropertyComparer());
-            // Except uses the default equality of PropertyModel, not PropertyComparer, so the
-            // filter can differ from the set's own duplicate rule.
-            OptionalPropertiesHashSet = new HashSet<PropertyModel>(optionalProperties.Except(requiredProperties), new PropertyComparer());
+            OptionalPropertiesHashSet = new HashSet<PropertyModel>(optionalProperties.Except(requiredProperties, new PropertyComparer()), new PropertyComparer());
         }
 
     }

@@ -186,14 +186,15 @@ internal class ExecTask(Exec exec, IPackageConfigWrapper packageConfigWrapper, I
                     // Timeout is in milliseconds; zero or less waits with no limit.
                     if (!_process.WaitForExit(_exec.Timeout))
                     {
-                        // A responding process is asked to close its main window first; otherwise
-                        // it is killed. Both paths still end in TimeoutException.
+                        // A responding process is asked to close its main window first; one that is
+                        // still running is killed. Both paths still end in TimeoutException.
                         if (_process.Responding)
                         {
                             _process.CloseMainWindow();
                             _process.WaitForExit(_exec.Timeout);
                         }
-                        else
+
+                        if (!_process.HasExited)
                         {
                             _process.Kill();
                             _process.WaitForExit(_exec.Timeout);
@@ -211,8 +212,8 @@ internal class ExecTask(Exec exec, IPackageConfigWrapper packageConfigWrapper, I
                     _process.WaitForExit();
                 }
 
-                // Only a positive exit code fails the task; negative codes are treated as success.
-                if (_process.ExitCode > 0)
+                // Any nonzero exit code fails the task, a negative one from a crash included.
+                if (_process.ExitCode != 0)
                 {
                     throw new TaskException(CommonResources.ErrorExecutingProcessSeeDetailsInOutputFile.GetStringByFormat(_process.StartInfo.FileName,
                         _outputPathForExec));

@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 using Aras.Tools.TallaRia;
 using Aras.Tools.TallaRia.Helpers;
 using Aras.Tools.TallaRia.Implementations;
+using Aras.Tools.TallaRia.Implementations.Commands;
+using Aras.Tools.TallaRia.Interfaces;
 using Aras.Tools.TallaRia.Models;
 using InnovatorServer;
 using log4net;
@@ -72,7 +74,10 @@ namespace Aras.Tests.Host
             Directory.CreateDirectory(Path.Combine(Workspace, "Broken", "1.0"));
             File.WriteAllText(Path.Combine(Workspace, "Broken", "1.0", "package.config"), "<package><info /></package>");
             var local = new LocalPackagesStorage(Log);
+            Assert.True(local.HasBrokenPackages);
             Assert.True(local.CreatePackageReference(referenced, false).Result.IsPackageReference);
+            string moved = CopySample(Path.Combine(_root, "moved"), "1.1.0");
+            Assert.Equal(moved, local.CreatePackageReference(moved, true).Result.PackageRealPath);
 
             var versions = local.LocalAvailableGroupPackages.Single(g => g.Name == Name).Packages;
             Assert.Equal(new[] { "1.0.0", "1.1.0" }, versions.Select(p => p.Version));
@@ -182,6 +187,41 @@ namespace Aras.Tests.Host
             var list = Wrapper().ApplyAML("<AML><Item type='List' action='get'><name>Colors</name></Item></AML>");
             Assert.Equal("Farben", list.dom.SelectSingleNode("//Item/label[lang('de')]")?.InnerText);
             Assert.Equal("2", Wrapper().GetVariableValueByNameVariable("SampleSetting"));
+        }
+
+        [Fact]
+        public void ALanguageMissingOnTheServerKeepsAFailedRequiredValueFailed()
+        {
+            string folder = Path.Combine(Workspace, "Colors", Version);
+            Directory.CreateDirectory(Path.Combine(folder, "imports"));
+            File.WriteAllText(Path.Combine(folder, "package.config"), @"<package><info><name>Colors</name><version>1.0.0</version>
+<tool_minimal_version_required>1.0</tool_minimal_version_required></info><property name=""Colors.Name"" value="""" /><installation>
+<module id=""IS"" required_properties=""Colors.Name""><import_language_pack path=""${Package.Dir}/imports/fr/Import/config.xml"" /></module></installation></package>");
+            var parameters = InstallParameters();
+            parameters.SystemProperties.PackageName.Value = "Colors";
+            QuameVanParameters.Instance.SetSelectedLanguagePacks(null);
+
+            var result = QuameVanParameters.Instance.LoadingInitialData(parameters);
+
+            Assert.True(result.IsFail);
+            Assert.Contains("Colors.Name", result.ErrorMessage);
+        }
+
+        [Fact]
+        public void AReportWithoutServerInfoDoesNotFailTheRun()
+        {
+            QuameVanParameters.Instance.LoadingInitialData(Parameters(ActionType.Download));
+
+            Assert.False(new ReportUpdateInstallDataCommand(new NoServerInfo(), "Success").Execute(CancellationToken.None).IsFail);
+        }
+
+        private sealed class NoServerInfo : ILoadDataFromInnovator
+        {
+            public OperationResult<string> GetInnovatorServerName() => new OperationResult<string>();
+            public OperationResult<string> GetInnovatorFrameworkKey() => new OperationResult<string> { Result = "key" };
+            public OperationResult<string> GetInnovatorFullVersion() => new OperationResult<string>();
+            public OperationResult<string> GetInnovatorBuildNumber() => new OperationResult<string>();
+            public OperationResult<InnovatorInfoForService> GetInnovatorInfoForReportUpdateInstallData() => new OperationResult<InnovatorInfoForService> { Status = StatusResult.Fail };
         }
 
         [Fact]

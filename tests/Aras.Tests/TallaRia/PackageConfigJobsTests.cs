@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -102,6 +103,38 @@ namespace Aras.Tests.TallaRia
             Assert.True(result.IsFail);
             Assert.Contains("missing.txt", result.ErrorMessage);
             Assert.False(File.Exists(Path.Combine(_packageDir, "out", "after.txt")));
+        }
+
+        [Fact]
+        public void AQuoteInAValueStaysInItsLiteralAndLinesStaySeparate()
+        {
+            var inputParameters = CreateInputParameters("IS");
+            inputParameters.SystemProperties["Greeting"].Value = "It's me";
+            inputParameters.SystemProperties["Greeting"].SetByUser = true;
+            var wrapper = new PackageConfigWrapper(ConfigPath, inputParameters.SystemProperties);
+
+            wrapper.GetUpdatedModule("IS");
+            Assert.Equal("False", wrapper.PropertyConfigDictionary["IsHi"].Value);
+            Assert.Equal("a\nb", PackageConfigModificator.ModifyConfigByResources("a\nb", new List<ContentResource>()));
+        }
+
+        [Fact]
+        public void KeepsEachPropertyOfAModuleInOneSet()
+        {
+            var module = new ModuleForInstall();
+            module.SetProperties(new List<PropertyModel> { new PropertyModel { Name = "A" } }, new List<PropertyModel> { new PropertyModel { Name = "A" } });
+            Assert.Empty(module.OptionalPropertiesHashSet);
+        }
+
+        [Fact]
+        public void AProgramPastItsTimeoutIsStopped()
+        {
+            var inputParameters = CreateInputParameters("SLOW");
+            var wrapper = new PackageConfigWrapper(ConfigPath, inputParameters.SystemProperties);
+
+            Assert.True(new InstallationModule(wrapper, null, inputParameters).RunInstallation(_packageDir, ConfigPath, CancellationToken.None).IsFail);
+            Thread.Sleep(3000);
+            Assert.False(File.Exists(Path.Combine(_packageDir, "late.txt")));
         }
 
         public void Dispose()

@@ -60,10 +60,14 @@ namespace Aras.Tools.TallaRia.Implementations.Commands
                 updateInstallReport.PackageInfo.Name = QuameVanParameters.Instance.InputParameters.SystemProperties.PackageName.Value;
                 updateInstallReport.PackageInfo.Version = QuameVanParameters.Instance.InputParameters.SystemProperties.PackageVersion.Value;
 
-                // This result's status is not checked; a failed call with a null Result would
-                // throw NullReferenceException on the next line, and the catch below does not
-                // handle that.
+                // Without the server info there is nothing to report.
                 OperationResult<InnovatorInfoForService> getInnovatorInfoOperationResult = _loadDataFromInnovator.GetInnovatorInfoForReportUpdateInstallData();
+                if (getInnovatorInfoOperationResult.Result == null)
+                {
+                    Logger.Instance.WriteLog.Warn(CommonResources.DataNotSentToService.GetStringByFormat(getInnovatorInfoOperationResult.ErrorMessage));
+                    return new OperationResult();
+                }
+
                 updateInstallReport.InnovatorInfoForService = getInnovatorInfoOperationResult.Result;
                 updateInstallReport.InnovatorInfoForService.FrameworkKey = getFrameworkKeyOperationResult.Result;
                 updateInstallReport.InstallationIfInfoForService.Time = GetDateTimeByZone;
