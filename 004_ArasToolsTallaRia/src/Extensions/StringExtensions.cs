@@ -105,7 +105,8 @@ namespace Aras.Tools.TallaRia.Extensions
 			{
 				startIndex = 1;
 			}
-			if (result[endIndex].ToString() == ConstPackageConfig.SingleQuote || result[endIndex].ToString() == ConstPackageConfig.DoubleQuotes)
+			// A lone quote is only a leading one.
+			if (endIndex >= startIndex && (result[endIndex].ToString() == ConstPackageConfig.SingleQuote || result[endIndex].ToString() == ConstPackageConfig.DoubleQuotes))
 			{
 				endIndex--;
 			}

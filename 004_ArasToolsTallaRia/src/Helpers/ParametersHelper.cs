@@ -128,7 +128,7 @@ namespace Aras.Tools.TallaRia.Helpers
 
             var lastIndex = trimmedString.Length - 1;
             // The closing quote must be unescaped, or it would not end the item.
-            if (trimmedString[0] != '\'' || trimmedString[lastIndex] != '\'' || SymbolIsEscaped(trimmedString, lastIndex))
+            if (trimmedString.Length == 0 || trimmedString[0] != '\'' || trimmedString[lastIndex] != '\'' || SymbolIsEscaped(trimmedString, lastIndex))
             {
                 return false;
             }

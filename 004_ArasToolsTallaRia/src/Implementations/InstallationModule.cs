@@ -110,12 +110,13 @@ namespace Aras.Tools.TallaRia.Implementations
                 var tasksIterator = new TasksIterator(relativePath, _packagePath, _packageConfigWrapper, _inputParameters, moduleId, "install");
                 var executeInstallTasksResult = tasksIterator.ExecuteTasksTree(installTasks, cancellationToken);
                 // Validation runs even when the install tasks themselves failed, and its failure
-                // returns the install result merged with the validation result.
+                // returns the results so far merged with the install and validation results.
                 var validationsResult = PostInstallValidations(moduleId, relativePath);
                 if (validationsResult.Status == StatusResult.Fail)
                 {
                     executeInstallTasksResult.CombineResult(validationsResult);
-                    return executeInstallTasksResult;
+                    operationResult.CombineResult(executeInstallTasksResult);
+                    return operationResult;
                 }
 
                 operationResult.CombineResult(executeInstallTasksResult);

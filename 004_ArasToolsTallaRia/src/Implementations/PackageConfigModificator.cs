@@ -170,7 +170,7 @@ namespace Aras.Tools.TallaRia.Implementations
         {
             if (lineResult == null || !properties.Any())
             {
-                return null;
+                return lineResult;
             }
 
             foreach (var property in properties.Where(x => x.Value.Value != null && lineResult.Contains(x.Key)))

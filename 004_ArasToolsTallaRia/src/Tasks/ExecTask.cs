@@ -115,7 +115,8 @@ internal class ExecTask(Exec exec, IPackageConfigWrapper packageConfigWrapper, I
                 // On cancellation the handlers are detached before the kill so no late output is
                 // written; any failure here is ignored because the process may already have exited
                 // or been disposed.
-                cancellationToken.Register(() =>
+                // The registration is released when the task ends.
+                using var registration = cancellationToken.Register(() =>
                 {
                     try
                     {
