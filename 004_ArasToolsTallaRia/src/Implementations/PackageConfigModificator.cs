@@ -135,7 +135,8 @@ namespace Aras.Tools.TallaRia.Implementations
                 var property = properties[i];
                 var variableName = property.Key.WrapStringInTags("${", "}");
 
-                if (!lineResult.Contains(variableName))
+                // A value that holds its own placeholder would bring it back on every pass.
+                if (!lineResult.Contains(variableName) || property.Value.Value?.Contains(variableName) == true)
                 {
                     continue;
                 }
@@ -286,7 +287,8 @@ namespace Aras.Tools.TallaRia.Implementations
 
                 try
                 {
-                    var operationResult = CodeGenerator.ExecuteCode<object>("return {0};".GetStringByFormat(preparedStringForExecute));
+                    // A null result stands as an empty string, so the macro is still replaced and the loop moves on.
+                    var operationResult = CodeGenerator.ExecuteCode<object>("return {0};".GetStringByFormat(preparedStringForExecute)) ?? string.Empty;
 
                     if (operationResult != null)
                     {

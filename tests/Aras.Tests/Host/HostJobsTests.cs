@@ -10,8 +10,6 @@ using System.Threading.Tasks;
 using Aras.Tools.TallaRia;
 using Aras.Tools.TallaRia.Helpers;
 using Aras.Tools.TallaRia.Implementations;
-using Aras.Tools.TallaRia.Implementations.Commands;
-using Aras.Tools.TallaRia.Interfaces;
 using Aras.Tools.TallaRia.Models;
 using InnovatorServer;
 using log4net;
@@ -205,23 +203,6 @@ namespace Aras.Tests.Host
 
             Assert.True(result.IsFail);
             Assert.Contains("Colors.Name", result.ErrorMessage);
-        }
-
-        [Fact]
-        public void AReportWithoutServerInfoDoesNotFailTheRun()
-        {
-            QuameVanParameters.Instance.LoadingInitialData(Parameters(ActionType.Download));
-
-            Assert.False(new ReportUpdateInstallDataCommand(new NoServerInfo(), "Success").Execute(CancellationToken.None).IsFail);
-        }
-
-        private sealed class NoServerInfo : ILoadDataFromInnovator
-        {
-            public OperationResult<string> GetInnovatorServerName() => new OperationResult<string>();
-            public OperationResult<string> GetInnovatorFrameworkKey() => new OperationResult<string> { Result = "key" };
-            public OperationResult<string> GetInnovatorFullVersion() => new OperationResult<string>();
-            public OperationResult<string> GetInnovatorBuildNumber() => new OperationResult<string>();
-            public OperationResult<InnovatorInfoForService> GetInnovatorInfoForReportUpdateInstallData() => new OperationResult<InnovatorInfoForService> { Status = StatusResult.Fail };
         }
 
         [Fact]

@@ -91,12 +91,13 @@ namespace Aras.Tools.TallaRia.Implementations.Commands
         {
             get
             {
-                // Uses the base offset in whole hours only, so daylight saving and the minutes of
-                // offsets such as +05:30 are left out.
-                var zoneTime = TimeZoneInfo.Local.BaseUtcOffset.Hours;
-                // Example: an offset of 3 gives "+03", 0 gives "00" with no sign, and -5 gives
-                // "-05".
-                string time = string.Format(CultureInfo.InvariantCulture, "{0}{1}", zoneTime > 0 ? "+" : "", zoneTime.ToString("00", CultureInfo.InvariantCulture));
+                // Uses the offset in force now, daylight saving included.
+                var offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
+                var zoneTime = offset.Hours;
+                // Example: an offset of 3 gives "+03", 0 gives "00" with no sign, -5 gives "-05",
+                // and 5:30 gives "+05:30".
+                string time = string.Format(CultureInfo.InvariantCulture, "{0}{1}{2}", zoneTime > 0 || offset.Minutes > 0 ? "+" : "", zoneTime.ToString("00", CultureInfo.InvariantCulture),
+                    offset.Minutes != 0 ? ":" + Math.Abs(offset.Minutes).ToString("00", CultureInfo.InvariantCulture) : "");
                 return DateTime.Now.ToString("s", CultureInfo.InvariantCulture) + time;
             }
         }
