@@ -217,7 +217,7 @@ namespace Aras.Tools.SolutionUpgrade
         #region DB patches
 
         /// <summary>
-        /// Reads the DB-update manifest (sample: 006_ArasToolsSolutionUpgrade/samples/DBUpdate/DBUpdate.xml), records a
+        /// Reads the DB-update manifest (sample: Aras.Tools.SolutionUpgrade/samples/DBUpdate/DBUpdate.xml), records a
         /// DatabaseUpgrade item, then applies each patch file in order and records it as a
         /// DatabaseUpgradePatch of that item. Stops at the first failure.
         /// </summary>
