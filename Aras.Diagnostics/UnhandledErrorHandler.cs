@@ -18,7 +18,7 @@ namespace Aras.Diagnostics
 	{
 		private const string LogFileNameFormat = "{0}_{1}_info.log";
 
-		private static readonly string Path;
+		private static readonly string LogDirectoryPath;
 		
 		private enum ExceptionType
 		{
@@ -28,7 +28,7 @@ namespace Aras.Diagnostics
 
 		static UnhandledErrorHandler()
 		{
-			Path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Aras Innovator") + System.IO.Path.DirectorySeparatorChar;
+			LogDirectoryPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "Aras Innovator") + Path.DirectorySeparatorChar;
 			AppDomain.CurrentDomain.UnhandledException += CurrentDomain_UnhandledException;
 		}
 
@@ -39,15 +39,15 @@ namespace Aras.Diagnostics
 		
 		private static void LogException(Exception e, ExceptionType type)
 		{
-		    if (IsLogDirValid(Path))
+		    if (IsLogDirValid(LogDirectoryPath))
 		    {
 		        // The time stamp uses hyphens instead of colons so that it is valid in a file
 		        // name.
 		        var currentTime = DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss", CultureInfo.InvariantCulture);
-		        // Path ends in a directory separator, so the two values join straight into one name, e.g.
+		        // LogDirectoryPath ends in a directory separator, so the two values join straight into one name, e.g.
 		        // "2024-01-31 13-05-09_UnhandledEx_info.log". Two reports of the same type in the
 		        // same second go to one file, and the second is appended.
-		        var filePath = string.Format(CultureInfo.InvariantCulture, Path + LogFileNameFormat, currentTime, type.ToString());
+		        var filePath = string.Format(CultureInfo.InvariantCulture, LogDirectoryPath + LogFileNameFormat, currentTime, type.ToString());
 		        var errorMsg = GetErrorMessage(e);
 		        WriteLogToFile(filePath, errorMsg);
 		    }
@@ -74,7 +74,7 @@ namespace Aras.Diagnostics
 		{
 		    // The directory is checked again because callers inside the assembly can pass any
 		    // path.
-		    if (!IsLogDirValid(System.IO.Path.GetDirectoryName(filePath)))
+		    if (!IsLogDirValid(Path.GetDirectoryName(filePath)))
 		    {
 		        return;
 		    }
@@ -82,9 +82,9 @@ namespace Aras.Diagnostics
             {
                 var fileIOPerm = new FileIOPermission(FileIOPermissionAccess.Write, filePath);
                 fileIOPerm.Demand();
-                using (StreamWriter sr = new StreamWriter(filePath, true, Encoding.UTF8))
+                using (StreamWriter writer = new StreamWriter(filePath, true, Encoding.UTF8))
                 {
-                    sr.Write(logMsg);
+                    writer.Write(logMsg);
                 }
             }
             catch (NotSupportedException)
