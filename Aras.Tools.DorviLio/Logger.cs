@@ -36,7 +36,7 @@ namespace Aras.Tools.DorviLio
           log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
           // Configuration loads only on first access, into the entry assembly's repository, or
           // this assembly's when there is no entry assembly.
-          log4net.Config.XmlConfigurator.Configure(LogManager.GetRepository(Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly())); ;
+          log4net.Config.XmlConfigurator.Configure(LogManager.GetRepository(Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()));
         }
 
         return log;
