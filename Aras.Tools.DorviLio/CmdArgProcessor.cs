@@ -111,9 +111,9 @@ namespace Aras.Tools.DorviLio
             return true;
         }
 
-        private static void ShowPackages(System.Collections.Generic.IList<TallaRia.Models.GroupPackages> groupPackageses)
+        private static void ShowPackages(System.Collections.Generic.IList<TallaRia.Models.GroupPackages> packageGroups)
         {
-            if (!groupPackageses.Any())
+            if (!packageGroups.Any())
             {
                 ConsoleCmd.ShowWarning(CommonResources.ListEmpty);
                 return;
@@ -124,35 +124,35 @@ namespace Aras.Tools.DorviLio
             var consolePaging = new ConsolePaging
             {
                 LineOnPage = 20,
-                CountLines = groupPackageses.SelectMany(gr => gr.Packages).Count() + groupPackageses.Count
+                CountLines = packageGroups.SelectMany(gr => gr.Packages).Count() + packageGroups.Count
             };
 
-            foreach (var variableGroup in groupPackageses)
+            foreach (var packageGroup in packageGroups)
             {
-                consolePaging.ShowLine(string.Format(CultureInfo.InvariantCulture, CommonResources.ShowPackageName, variableGroup.Name));
+                consolePaging.ShowLine(string.Format(CultureInfo.InvariantCulture, CommonResources.ShowPackageName, packageGroup.Name));
 
-                foreach (var variable in variableGroup.Packages)
+                foreach (var package in packageGroup.Packages)
                 {
-                    consolePaging.ShowLine(string.Format(CultureInfo.InvariantCulture, CommonResources.ShowPackageVersion, variable.Version));
+                    consolePaging.ShowLine(string.Format(CultureInfo.InvariantCulture, CommonResources.ShowPackageVersion, package.Version));
                 }
             }
         }
 
         private static void ShowListParameters(System.Collections.Generic.IList<TallaRia.Models.ModuleForInstall> moduleForInstalls)
         {
-            foreach (var item in moduleForInstalls)
+            foreach (var module in moduleForInstalls)
             {
-                System.Console.WriteLine(string.Format(CultureInfo.InvariantCulture, CommonResources.ShowModuleName, item.Id));
+                System.Console.WriteLine(string.Format(CultureInfo.InvariantCulture, CommonResources.ShowModuleName, module.Id));
                 // Required properties are listed before optional ones, with no marker telling them
                 // apart.
-                foreach (var variable in item.RequiredPropertiesHashSet)
+                foreach (var property in module.RequiredPropertiesHashSet)
                 {
-                    System.Console.WriteLine("\t" + variable.Name);
+                    System.Console.WriteLine("\t" + property.Name);
                 }
 
-                foreach (var variable in item.OptionalPropertiesHashSet)
+                foreach (var property in module.OptionalPropertiesHashSet)
                 {
-                    System.Console.WriteLine("\t" + variable.Name);
+                    System.Console.WriteLine("\t" + property.Name);
                 }
             }
         }

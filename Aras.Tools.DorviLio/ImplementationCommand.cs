@@ -87,13 +87,13 @@ namespace Aras.Tools.DorviLio
                 }
             }
 
-            var packageById = GetLocalPackageByNameAndVersion(
+            var localPackage = GetLocalPackageByNameAndVersion(
                 inputParameters.SystemProperties.PackageName.Value,
                 inputParameters.SystemProperties.PackageVersion.Value);
 
             // Only when nothing local matches is the online catalogue consulted; a successful
             // download is followed by a fresh local lookup, which is the one the install uses.
-            if (packageById == null)
+            if (localPackage == null)
             {
                 ConsoleCmd.ShowInfo(CommonResources.SearchingOnllinePackage);
                 var onlinePackage = GetOnlinePackageByNameAndVersion(
@@ -120,7 +120,7 @@ namespace Aras.Tools.DorviLio
                     return false;
                 }
 
-                packageById = GetLocalPackageByNameAndVersion(
+                localPackage = GetLocalPackageByNameAndVersion(
                     inputParameters.SystemProperties.PackageName.Value,
                     inputParameters.SystemProperties.PackageVersion.Value);
             }
@@ -128,23 +128,23 @@ namespace Aras.Tools.DorviLio
             inputParameters.ActionType = ActionType.Install;
             // From here on the local package drives the install, and its version, paths and action
             // type overwrite what the caller passed in.
-            inputParameters.SystemProperties.PackageVersion.Value = packageById.Version;
-            inputParameters.PackageRealPath = packageById.PackageRealPath;
-            inputParameters.PackagePath = packageById.PackagePath;
+            inputParameters.SystemProperties.PackageVersion.Value = localPackage.Version;
+            inputParameters.PackageRealPath = localPackage.PackageRealPath;
+            inputParameters.PackagePath = localPackage.PackagePath;
 
             // With no modules picked by the user, every module whose Optional flag is false is
             // added, so only required modules are installed by default.
             if (!inputParameters.InstallationModuleIdsSelectedByUser.Any())
             {
-                var allModuleNames = GetModuleForInstalls(packageById.ConfigPath);
-                var optionalModuleNames = allModuleNames
+                var allModules = GetModuleForInstalls(localPackage.ConfigPath);
+                var requiredModules = allModules
                     .Where(x => !x.Optional).ToList();
-                optionalModuleNames.ForEach(x => { inputParameters.InstallationModuleIdsSelectedByUser.Add(x.Id); });
+                requiredModules.ForEach(x => { inputParameters.InstallationModuleIdsSelectedByUser.Add(x.Id); });
             }
 
-            ConsoleCmd.ShowInfo(string.Format(CultureInfo.InvariantCulture, CommonResources.InstallationPackage, packageById.Name,
-                packageById.Version));
-            IPackageConfigWrapper configWrapper = new PackageConfigWrapper(packageById.ConfigPath);
+            ConsoleCmd.ShowInfo(string.Format(CultureInfo.InvariantCulture, CommonResources.InstallationPackage, localPackage.Name,
+                localPackage.Version));
+            IPackageConfigWrapper configWrapper = new PackageConfigWrapper(localPackage.ConfigPath);
             // Property states are updated from the package config before the auto-fill, so the
             // auto-fill sees which entries are system properties.
             inputParameters.SystemProperties.UpdateSystemPropertiesStates(
@@ -260,10 +260,10 @@ namespace Aras.Tools.DorviLio
         /// Name and version are compared case-insensitively through invariant upper case; groups
         /// with a null name are skipped.
         /// </summary>
-        private static Package GetPackageByNameAndVersion(IList<GroupPackages> groupPackageses, string name, string version)
+        private static Package GetPackageByNameAndVersion(IList<GroupPackages> packageGroups, string name, string version)
         {
             name = name.ToUpperInvariant();
-            var groupPackageItem = groupPackageses.FirstOrDefault(x => x.Name != null && x.Name.ToUpperInvariant() == name.ToUpperInvariant());
+            var groupPackageItem = packageGroups.FirstOrDefault(x => x.Name != null && x.Name.ToUpperInvariant() == name.ToUpperInvariant());
             if (groupPackageItem != null)
             {
                 version = version.ToUpperInvariant();
@@ -272,10 +272,10 @@ namespace Aras.Tools.DorviLio
             return null;
         }
 
-        private static Package GetPackageByName(IList<GroupPackages> groupPackageses, string name)
+        private static Package GetPackageByName(IList<GroupPackages> packageGroups, string name)
         {
             name = name.ToUpperInvariant();
-            var groupPackageItem = groupPackageses.FirstOrDefault(x => x.Name != null && x.Name.ToUpperInvariant() == name);
+            var groupPackageItem = packageGroups.FirstOrDefault(x => x.Name != null && x.Name.ToUpperInvariant() == name);
             if (groupPackageItem != null)
             {
                 // The newest version is taken by ordering Version by its numeric parts and
@@ -289,7 +289,7 @@ namespace Aras.Tools.DorviLio
         {
             // Only component properties and Installation.Dir are checked, and empty values are
             // skipped, so an unset folder passes and only a set but missing one fails.
-            var comporensDirErrorMessages = parameters.SystemProperties.PropertyConfigFromDictionary
+            var componentDirErrorMessages = parameters.SystemProperties.PropertyConfigFromDictionary
                 .Select(p => p.Value)
                 .Where(p =>
                     (ConstSystemProperties.InnovatorComponentsPropertyNames.Contains(p.Name)
@@ -300,9 +300,9 @@ namespace Aras.Tools.DorviLio
 
             // The query is lazy, so the directory checks run here and again when the messages are
             // joined.
-            if (comporensDirErrorMessages.Any())
+            if (componentDirErrorMessages.Any())
             {
-                ConsoleCmd.ShowError(string.Join(System.Environment.NewLine, comporensDirErrorMessages));
+                ConsoleCmd.ShowError(string.Join(System.Environment.NewLine, componentDirErrorMessages));
                 return false;
             }
 
