@@ -172,7 +172,7 @@ namespace Aras.Tools.DorviLio
         /// and is not cached.
         /// </summary>
         public IList<GroupPackages> LocalPackages =>
-            ((ILocalPackagesStorage)new LocalPackagesStorage(Logger.Instance.Log)).LocalAvailableGroupPackages;
+            new LocalPackagesStorage(Logger.Instance.Log).LocalAvailableGroupPackages;
 
         /// <summary>
         /// Each read loads the public package list again, so repeated calls repeat the online load.
