@@ -56,8 +56,7 @@ public class ApplicationRequestProvider
 
             var lambda = Expression.Lambda(typeof(ObjectActivator<T>), newExp, param);
 
-            var compiled = (ObjectActivator<T>)lambda.Compile();
-            return compiled;
+            return (ObjectActivator<T>)lambda.Compile();
         }
 
         /// <summary>
