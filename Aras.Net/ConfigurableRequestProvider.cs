@@ -45,11 +45,11 @@ public class ConfigurableRequestProvider : IRequestProvider
         if (requestProviderContext.ReadWriteTimeoutSettingsProvider != null)
             _currentComponent = new ReadWriteTimeoutRequestProviderDecorator(_currentComponent, requestProviderContext);
 
-        var container = requestProviderContext.CookieContainerProvider;
+        var cookieContainerProvider = requestProviderContext.CookieContainerProvider;
         // The cookie decorator receives the container itself, not the provider. The provider's
         // CookieContainer is read only once, here.
-        if (container != null)
-            _currentComponent = new CookieContainerProviderDecorator(_currentComponent, container.CookieContainer);
+        if (cookieContainerProvider != null)
+            _currentComponent = new CookieContainerProviderDecorator(_currentComponent, cookieContainerProvider.CookieContainer);
 
         if (requestProviderContext.TcpKeepAliveSettingsProvider != null)
             _currentComponent = new TcpKeepAliveRequestProviderDecorator(_currentComponent, requestProviderContext);
