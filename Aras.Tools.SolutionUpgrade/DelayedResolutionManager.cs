@@ -122,18 +122,18 @@ namespace Aras.Tools.SolutionUpgrade
       foreach (UnresolvedReference current in unresolvedReferences)
       {
         logWriter.WriteLine(ResourceManager.ResourceManagerInstance.GetMessage("WARNINGTheFollowingPortionOfTheAMLContainsUnresolvedReferenceThatWillBeTriedToResolveAtTheEndOfThePackageImport", current.m_problem_node.OuterXml));
-        if (current.m_faultcode == 10001)
+        if (current.m_faultcode == (int)eUnresolvedError.UE_RELATED_ITEM)
         {
           //(related_id) - should add all its related tree
           ProcessRelatedItem(current.m_problem_node, logWriter);
         }
-        else if (current.m_faultcode == 10000 || current.m_faultcode == 10004)
+        else if (current.m_faultcode == (int)eUnresolvedError.UE_DATA_SOURCE || current.m_faultcode == (int)eUnresolvedError.UE_FOREIGN_PROP)
         {
           //(foreign_property and source_id)
           //In these cases the starting point should be the node (node) and should add its ancestors (relationships of node and node).
           ProcessUnresolvedNode((XmlElement)current.m_problem_node);
         }
-        else if (current.m_faultcode == 10005)
+        else if (current.m_faultcode == (int)eUnresolvedError.UE_RELATED_RELITEM)
         {
           //(Unresolved ForeignProperty\Item)
           //In these cases the starting point is the complete relationship tree that contains node.
