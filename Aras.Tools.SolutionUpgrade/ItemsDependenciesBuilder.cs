@@ -11,8 +11,7 @@ using Aras.Tools.SolutionUpgrade.ImportDependencies;
 
 namespace Aras.Tools.SolutionUpgrade
 {
-    using ItemKey2 = System.ValueTuple<string, string>;
-    using ItemKey3 = System.ValueTuple<string, string>;
+    using ItemKey = System.ValueTuple<string, string>;
 
     /// <summary>
     /// Collects import items, derives what each one adds, edits and references, builds a dependency
@@ -38,17 +37,17 @@ namespace Aras.Tools.SolutionUpgrade
         /// it. An entry with an empty id stands for a whole ItemType, so references to "any
         /// instance of type T" resolve to the items that define T.
         /// </summary>
-        private readonly ConcurrentDictionary<ItemKey3, HashSet<ImportItem>> _itemsToAddGlobalSet = new ConcurrentDictionary<ItemKey3, HashSet<ImportItem>>();
+        private readonly ConcurrentDictionary<ItemKey, HashSet<ImportItem>> _itemsToAddGlobalSet = new ConcurrentDictionary<ItemKey, HashSet<ImportItem>>();
         
         // Graph of all depndencies: KEY <- <VALUE>
         // Where <VALUE> = dependencies
-        private readonly ConcurrentDictionary<ItemKey3, HashSet<Dependency>> _dependencyGraph = new ConcurrentDictionary<ItemKey3, HashSet<Dependency>>();
+        private readonly ConcurrentDictionary<ItemKey, HashSet<Dependency>> _dependencyGraph = new ConcurrentDictionary<ItemKey, HashSet<Dependency>>();
         /// <summary>
         /// Edges listed here are still kept in _dependencyGraph and still shown in the graph log,
         /// but the cycle search and the sort both skip them. This is how a cycle is broken without
         /// losing the edge from the record.
         /// </summary>
-        private readonly ConcurrentDictionary<ItemKey3, HashSet<Dependency>> _restrictedDeps = new ConcurrentDictionary<ItemKey3, HashSet<Dependency>>();
+        private readonly ConcurrentDictionary<ItemKey, HashSet<Dependency>> _restrictedDeps = new ConcurrentDictionary<ItemKey, HashSet<Dependency>>();
         // Items without Item.id and with where clause
         private readonly IList<ImportItem> _noKeyIdItems = new List<ImportItem>();
 
@@ -65,7 +64,7 @@ namespace Aras.Tools.SolutionUpgrade
         /// <summary>
         /// Ordered dependency graph. Saved to reuse as optimization
         /// </summary>
-        private IOrderedEnumerable<KeyValuePair<ItemKey3, HashSet<Dependency>>> _orderedDependencyGraph;
+        private IOrderedEnumerable<KeyValuePair<ItemKey, HashSet<Dependency>>> _orderedDependencyGraph;
 
         /// <summary>
         /// The constructor queries the database right away, so a live connection has to be ready by
@@ -100,7 +99,7 @@ namespace Aras.Tools.SolutionUpgrade
             // A missing AML/Item element gives a key with null type and id. That key is still
             // stored and grouped like any other key.
             var (keyInfo, actionAttr) = GetItemKeyInfo(aml);
-            var key = new ItemKey3(keyInfo.ItemType, keyInfo.ItemId);
+            var key = new ItemKey(keyInfo.ItemType, keyInfo.ItemId);
             // Renames are recorded before the where-clause check, so items that are filtered out
             // below still take part in rename resolution.
             _itemsRenameTracker.ProcessItem(keyInfo, actionAttr);
@@ -215,7 +214,7 @@ namespace Aras.Tools.SolutionUpgrade
                 var itemsToAdd = itemsToAddFull.Where(i => i.Item2 != UNSPECIFIED_ID);
 
                 // add items that should be created in augment with current item as we can extend it with items we want to create/edit in</augment> node
-                var definedItems = definedItemTypes.Select(it => new ItemKey2(it.Item2, string.Empty));
+                var definedItems = definedItemTypes.Select(it => new ItemKey(it.Item2, string.Empty));
                 // The entry (name, "") marks this item as the definer of ItemType "name". It is
                 // what references carrying an empty id, such as ItemTypeInstance or DirectPoly,
                 // resolve to.
@@ -380,25 +379,25 @@ namespace Aras.Tools.SolutionUpgrade
             return (key, action);
         }
 
-        private static IEnumerable<ItemKey2> GetItemsToAdd(XmlDocument aml)
+        private static IEnumerable<ItemKey> GetItemsToAdd(XmlDocument aml)
         {
             // This matches nested Items too, not only the root, so relationships added inside an
             // item also count as things the item adds.
             return aml.SelectNodes("//Item[@action='add' and @type]")
                 .Cast<XmlNode>()
-                .Select(i => new ItemKey2(i.Attributes["type"].Value, i.Attributes["id"]?.Value ?? UNSPECIFIED_ID));
+                .Select(i => new ItemKey(i.Attributes["type"].Value, i.Attributes["id"]?.Value ?? UNSPECIFIED_ID));
         }
 
         /// <summary>
         /// Returns item types that should be defined in this aml document
         /// </summary>
-        private static IEnumerable<ItemKey2> GetDefinedItemTypes(XmlDocument aml)
+        private static IEnumerable<ItemKey> GetDefinedItemTypes(XmlDocument aml)
         {
             // Returns (id, name) pairs, in that order, for every ItemType added with an explicit
             // id anywhere in the document.
             return aml.SelectNodes("//Item[@action='add' and @id and @type='ItemType']/name")
                 .Cast<XmlNode>()
-                .Select(i => new ItemKey2(i.ParentNode.Attributes["id"].Value, i.InnerText));
+                .Select(i => new ItemKey(i.ParentNode.Attributes["id"].Value, i.InnerText));
         }
 
         /// <summary>
@@ -406,7 +405,7 @@ namespace Aras.Tools.SolutionUpgrade
         /// </summary>
         /// <param name="aml"></param>
         /// <returns></returns>
-        private IEnumerable<ReferencedItem> GetItemsReferencedByProperties(XmlDocument aml, IEnumerable<ItemKey2> itemsToAdd)
+        private IEnumerable<ReferencedItem> GetItemsReferencedByProperties(XmlDocument aml, IEnumerable<ItemKey> itemsToAdd)
         {
             // Every element that is not an Item or Relationships node is treated as a property.
             // Values nested inside get-requests are excluded, because those describe a lookup and
@@ -447,7 +446,7 @@ namespace Aras.Tools.SolutionUpgrade
                 {
                     var referenceStrength = propertyName == "source_id" || propertyName == "related_id" ? ReferenceStrength.Mandatory : ReferenceStrength.Optional;
 
-                    if (!itemsToAdd.Contains(new ItemKey2(type, value)))
+                    if (!itemsToAdd.Contains(new ItemKey(type, value)))
                     {
                         yield return new ReferencedItem(type, value, referenceStrength);
                     }
@@ -459,7 +458,7 @@ namespace Aras.Tools.SolutionUpgrade
         /// Scans all Items with action="edit" and returns references to items that will be edited
         /// </summary>
         /// <returns></returns>
-        private static IEnumerable<ReferencedItem> GetItemsReferencedByEditOperation(XmlDocument aml, IEnumerable<ItemKey2> itemsToAdd)
+        private static IEnumerable<ReferencedItem> GetItemsReferencedByEditOperation(XmlDocument aml, IEnumerable<ItemKey> itemsToAdd)
         {
             // Only edits that carry both a non-empty id and a non-empty type can be resolved into
             // a key.
@@ -469,7 +468,7 @@ namespace Aras.Tools.SolutionUpgrade
             {
                 var type = item.Attributes["type"].Value;
                 var id = item.Attributes["id"].Value;
-                if (!itemsToAdd.Contains(new ItemKey2(type, id)))
+                if (!itemsToAdd.Contains(new ItemKey(type, id)))
                 {
                     // Item is not present in package, let's treat ItemType edit action as additional dependency
                     ReferenceType referenceOverride = type is "ItemType" ? ReferenceType.ItemTypeEdit : ReferenceType.Direct;
@@ -478,7 +477,7 @@ namespace Aras.Tools.SolutionUpgrade
             }
         }
 
-        private IEnumerable<ReferencedItem> GetReferencedItemTypeDefinitions(IEnumerable<ItemKey2> itemsToAdd)
+        private IEnumerable<ReferencedItem> GetReferencedItemTypeDefinitions(IEnumerable<ItemKey> itemsToAdd)
         {
             return itemsToAdd
                 .Where(i => !string.IsNullOrEmpty(i.Item2))
@@ -516,7 +515,7 @@ namespace Aras.Tools.SolutionUpgrade
         /// recursive match of source_id, and finally the owning ItemType for system properties. It
         /// returns (null, null) when nothing matches.
         /// </summary>
-        private ItemKey2 FindPackageItemByGetRequest(XmlNode request)
+        private ItemKey FindPackageItemByGetRequest(XmlNode request)
         {
             var type = request.Attributes["type"].Value;
             var id = request.Attributes["id"]?.Value;
@@ -524,11 +523,11 @@ namespace Aras.Tools.SolutionUpgrade
             // full request (all required information)
             if (!string.IsNullOrEmpty(id))
             {
-                return new ItemKey2(type, id);
+                return new ItemKey(type, id);
             }
 
             // need to find Item request needs to be fixed to find items?
-            var properties = request.SelectNodes("./*[not(./Item)]").Cast<XmlNode>().Select(p => new ItemKey2(p.Name, p.InnerText));
+            var properties = request.SelectNodes("./*[not(./Item)]").Cast<XmlNode>().Select(p => new ItemKey(p.Name, p.InnerText));
             var propertyWhere = properties.Select(p =>
             {
                 if (type == "ItemType" || type == "Property")
@@ -542,7 +541,7 @@ namespace Aras.Tools.SolutionUpgrade
             });
             if (!propertyWhere.Any())
             {
-                return new ItemKey2(null, null);
+                return new ItemKey(null, null);
             }
             // Properties and Fields are often added through an edit of their parent item, so both
             // actions count for those types.
@@ -569,17 +568,17 @@ namespace Aras.Tools.SolutionUpgrade
                         }
                         
                         // absolute
-                        return new ItemKey2(type, referencedItemId);
+                        return new ItemKey(type, referencedItemId);
                     }
                     
                     // we have sourceItem 
-                    properties = properties.Append(new ItemKey2("source_id", sourceItem.Item2));
+                    properties = properties.Append(new ItemKey("source_id", sourceItem.Item2));
                     propertyWhere = propertyWhere.Append($"source_id='{sourceItem.Item2}'");
                     where = $"//Item[{action} and @type='{type}' and {string.Join(" and ", propertyWhere)}]";
                 }
                 else
                 {
-                    return new ItemKey2(null, null);
+                    return new ItemKey(null, null);
                 }
             }
             foreach (var item in _allImportItems)
@@ -596,7 +595,7 @@ namespace Aras.Tools.SolutionUpgrade
                     }
 
                     // absolute
-                    return new ItemKey2(type, referencedItemId);
+                    return new ItemKey(type, referencedItemId);
                 }
             }
 
@@ -614,12 +613,12 @@ namespace Aras.Tools.SolutionUpgrade
                     // back to the ItemType named by source_id.
                     if (IsSystemProperty(name))
                     {
-                        return new ItemKey2("ItemType", source);
+                        return new ItemKey("ItemType", source);
                     }
                 }
             }
             
-            return new ItemKey2(null, null);
+            return new ItemKey(null, null);
         }
 
         /// <summary>
@@ -685,7 +684,7 @@ namespace Aras.Tools.SolutionUpgrade
             }
         }
 
-        private ItemKey3[] SortDependencyGraph()
+        private ItemKey[] SortDependencyGraph()
         {
             var sortedItems = _orderedDependencyGraph
                 // independent items
@@ -698,8 +697,8 @@ namespace Aras.Tools.SolutionUpgrade
             // Items with no dependencies are queued first. The rest are added by a depth-first
             // walk that enqueues a node only after its unvisited and unrestricted dependencies, so
             // dependencies come before dependents.
-            var ordered = new Queue<ItemKey3>(sortedItems);
-            var visitedItems = new HashSet<ItemKey3>(sortedItems);
+            var ordered = new Queue<ItemKey>(sortedItems);
+            var visitedItems = new HashSet<ItemKey>(sortedItems);
             // Start sort the graph from independent items
             foreach (var item in _orderedDependencyGraph)
             {
@@ -712,7 +711,7 @@ namespace Aras.Tools.SolutionUpgrade
             return ordered.ToArray();
         }
 
-        private void SortDependencyGraphRecursive(ItemKey3 vertex, HashSet<ItemKey3> visited, Queue<ItemKey3> ordered)
+        private void SortDependencyGraphRecursive(ItemKey vertex, HashSet<ItemKey> visited, Queue<ItemKey> ordered)
         {
             // Marking the node before recursing stops the walk from looping on a cycle. Any cycle
             // that is still present gets cut at an arbitrary edge.
@@ -743,10 +742,10 @@ namespace Aras.Tools.SolutionUpgrade
         /// repeated node first, and each entry is depended on by the entry after it. It returns
         /// null when no cycle is reachable from the given vertex.
         /// </summary>
-        private ItemKey3[] FindCircularDependencyTrace(ItemKey3 vertex)
+        private ItemKey[] FindCircularDependencyTrace(ItemKey vertex)
         {
-            var trace = new Stack<ItemKey3>();
-            var visited = new HashSet<ItemKey3>();
+            var trace = new Stack<ItemKey>();
+            var visited = new HashSet<ItemKey>();
             if (HasCircularDependencyRecursive(vertex, trace, visited))
             {
                 return trace.ToArray();
@@ -754,7 +753,7 @@ namespace Aras.Tools.SolutionUpgrade
             return null;
         }
 
-        private bool HasCircularDependencyRecursive(ItemKey3 vertex, Stack<ItemKey3> trace, HashSet<ItemKey3> visited)
+        private bool HasCircularDependencyRecursive(ItemKey vertex, Stack<ItemKey> trace, HashSet<ItemKey> visited)
         {
             // Reaching a node that is already on the current path closes a cycle. It is pushed
             // again so that the trace starts and ends with the same node.
@@ -884,7 +883,7 @@ namespace Aras.Tools.SolutionUpgrade
         /// <param name="filePath">The file path.</param>
         /// <param name="rootKeyedName">The root keyed name.</param>
         /// <returns>The list of satellite import items</returns>
-        private IEnumerable<ImportItem> ExtractSatelliteImportItemsFromAml(ItemKey3 key, XmlDocument aml, string filePath, string rootKeyedName)
+        private IEnumerable<ImportItem> ExtractSatelliteImportItemsFromAml(ItemKey key, XmlDocument aml, string filePath, string rootKeyedName)
         {
             // Other top-level Items in the same file become separate import items. The predicate
             // takes only nodes that differ from the root in both type and id.
@@ -902,7 +901,7 @@ namespace Aras.Tools.SolutionUpgrade
                 {
                     satelliteNode.ParentNode.RemoveChild(satelliteNode);
                     _itemsRenameTracker.ProcessItem(satelliteKey, actionAttr);
-                    var satelliteItemKey = new ItemKey3(satelliteKey.ItemType, satelliteKey.ItemId);
+                    var satelliteItemKey = new ItemKey(satelliteKey.ItemType, satelliteKey.ItemId);
                     yield return new ImportItem(satelliteItemKey, xmlDoc, filePath, rootKeyedName);
                 }
             }
@@ -946,7 +945,7 @@ namespace Aras.Tools.SolutionUpgrade
                 // References to instances of X then depend on it.
                 if (_itemTypeIdToNameMapping.TryGetValue(itemType.Key.Item2, out var typeName))
                 {
-                    var dep = new ItemKey2(typeName, string.Empty);
+                    var dep = new ItemKey(typeName, string.Empty);
 
                     itemType.ExtendDependencyData(dep);
 
@@ -964,7 +963,7 @@ namespace Aras.Tools.SolutionUpgrade
         /// Compares two traces element by element with ordinal comparison. Null on either side
         /// counts as unequal, so the first pass through the loop never matches.
         /// </summary>
-        private static bool AreTracesEqual(ItemKey3[] trace1, ItemKey3[] trace2)
+        private static bool AreTracesEqual(ItemKey[] trace1, ItemKey[] trace2)
         {
             if (trace1 == null || trace2 == null)
             {
@@ -1088,7 +1087,7 @@ namespace Aras.Tools.SolutionUpgrade
                     var traceStr = string.Join(Environment.NewLine, trace.Reverse().Select(t => t.Item1 + ":" + t.Item2));
                     var msg = "Trying to resolve found cyclic dependency:" + Environment.NewLine + traceStr;
                     logWriter.WriteLine(msg);
-                    ItemKey3[] prevTrace = null;
+                    ItemKey[] prevTrace = null;
                     do
                     {
                         // if we reached this point its mean that cynlic dependency is still exists (no way to resoved it by setting Dependency.Stength = Optional)
@@ -1141,7 +1140,7 @@ namespace Aras.Tools.SolutionUpgrade
             }
         }
 
-        private void LogCyclicDependency(ItemKey3[] trace, TextWriter logWriter)
+        private void LogCyclicDependency(ItemKey[] trace, TextWriter logWriter)
         {
             var traceStr = string.Join(Environment.NewLine, trace.Reverse().Select(t => t.Item1 + ":" + t.Item2));
             logWriter.WriteLine($"{Environment.NewLine}Unresolved cyclic dependency found:{Environment.NewLine}{traceStr}{Environment.NewLine}");
