@@ -939,22 +939,22 @@ namespace Aras.Tools.SolutionUpgrade
         /// </summary>
         private void ExtendAddedItemTypeDefinitionsByItemTypesWithEditAction()
         {
-            foreach (var itemType in _importsWithItemTypeEdit)
+            foreach (var itemTypeEdit in _importsWithItemTypeEdit)
             {
                 // An item that edits ItemType X is also registered as a definer of X by name.
                 // References to instances of X then depend on it.
-                if (_itemTypeIdToNameMapping.TryGetValue(itemType.Key.Item2, out var typeName))
+                if (_itemTypeIdToNameMapping.TryGetValue(itemTypeEdit.Key.Item2, out var typeName))
                 {
                     var dep = new ItemKey(typeName, string.Empty);
 
-                    itemType.ExtendDependencyData(dep);
+                    itemTypeEdit.ExtendDependencyData(dep);
 
                     _itemsToAddGlobalSet.AddOrUpdate(dep, (k, add) => new HashSet<ImportItem>(new[] { add }),
                         (k, value, add) =>
                         {
                             value.Add(add);
                             return value;
-                        }, itemType);
+                        }, itemTypeEdit);
                 }
             }
         }
@@ -1145,12 +1145,12 @@ namespace Aras.Tools.SolutionUpgrade
             var traceStr = string.Join(Environment.NewLine, trace.Reverse().Select(t => t.Item1 + ":" + t.Item2));
             logWriter.WriteLine($"{Environment.NewLine}Unresolved cyclic dependency found:{Environment.NewLine}{traceStr}{Environment.NewLine}");
             // Debug infomormation about found dependencies that cant be resolved
-            foreach (var base1 in trace)
+            foreach (var vertex in trace)
             {
-                if (_dependencyGraph.TryGetValue(base1, out var deps1))
+                if (_dependencyGraph.TryGetValue(vertex, out var deps))
                 {
-                    logWriter.WriteLine("Dependencies for " + base1.Item1 + ":" + base1.Item2);
-                    foreach (var dep in deps1)
+                    logWriter.WriteLine("Dependencies for " + vertex.Item1 + ":" + vertex.Item2);
+                    foreach (var dep in deps)
                     {
                         var isRefOk = dep.ReferencedItem == null ? " NULL ReferencedItem!" : string.Empty;
                         logWriter.WriteLine($"   -> {dep.Key.Item1}:{dep.Key.Item2} strength={dep.Strength}{isRefOk}");
@@ -1160,10 +1160,10 @@ namespace Aras.Tools.SolutionUpgrade
                         }
                     }
                 }
-                logWriter.WriteLine($"    {base1.Item1}:{base1.Item2} info:");
+                logWriter.WriteLine($"    {vertex.Item1}:{vertex.Item2} info:");
                 foreach (var importItem in _allImportItems)
                 {
-                    if (importItem.Key.Item1 == base1.Item1 && importItem.Key.Item2 == base1.Item2)
+                    if (importItem.Key.Item1 == vertex.Item1 && importItem.Key.Item2 == vertex.Item2)
                     {
                         logWriter.WriteLine("        RootKeyedName: " + importItem.RootKeyedName);
                         logWriter.WriteLine("        AML: " + importItem.Aml.OuterXml);
