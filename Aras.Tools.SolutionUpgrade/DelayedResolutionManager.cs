@@ -299,11 +299,11 @@ namespace Aras.Tools.SolutionUpgrade
             //Create an element and execute it.
             if (foreignPropNd.SelectSingleNode("Item") == null)
             {
-              var keyedName1 = foreignPropNd.GetAttribute("keyed_name") ?? "";
+              var keyedName = foreignPropNd.GetAttribute("keyed_name") ?? "";
               var itemType = dataType.Contains("list", StringComparison.Ordinal) ? "List" : dataType == "sequence" ? "Sequence" : "ItemType";
               nodeContent = string.Format(System.Globalization.CultureInfo.InvariantCulture,
                 "<data_source type='{0}'><Item type='{0}' keyed_name='{1}' action='get'><id>{2}</id></Item></data_source>",
-                itemType, keyedName1, foreignPropNd.InnerText);
+                itemType, keyedName, foreignPropNd.InnerText);
             }
           }
         }
