@@ -42,12 +42,12 @@ namespace Aras.Tools.SolutionUpgrade
         if (source_id != packageGroupId || element_type != type)
         {
           // the element is already in the package, but in a different group or of a different type
-          var faultCode = string.Format(CultureInfo.InvariantCulture, "Duplicate package element");
-          var faultString = ResourceManager.ResourceManagerInstance.GetMessage(
+          var faultString = string.Format(CultureInfo.InvariantCulture, "Duplicate package element");
+          var faultDetail = ResourceManager.ResourceManagerInstance.GetMessage(
             "ThePackageAlreadyContainsThePackageElementWithNameAndIdButOfDifferentTypeDBTypeGroupIdBeingImportedTypeGroupId",
             _strSolName, keyedName, id, element_type, source_id, type, packageGroupId);
           // Faultcode -2 is not 0, so the catch below rethrows it instead of adding the element.
-          throw new CItemException(-2, faultCode, faultString, null);
+          throw new CItemException(-2, faultString, faultDetail, null);
         }
         else
         {
