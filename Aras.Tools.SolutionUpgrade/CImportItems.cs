@@ -206,7 +206,7 @@ namespace Aras.Tools.SolutionUpgrade
 				UPDATE innovator.PROPERTY
 				SET {string.Join(",", updateValues)}
 				WHERE id='{targetPropertyId?.Replace("'", "''")}'";
-                _reqHelper.applySQL(applySqlRequest.ToString());
+                _reqHelper.applySQL(applySqlRequest);
             }            
         }
 

@@ -42,7 +42,7 @@ namespace Aras.Tools.SolutionUpgrade
         if (source_id != packageGroupId || element_type != type)
         {
           // the element is already in the package, but in a different group or of a different type
-          var faultString = string.Format(CultureInfo.InvariantCulture, "Duplicate package element");
+          var faultString = "Duplicate package element";
           var faultDetail = ResourceManager.ResourceManagerInstance.GetMessage(
             "ThePackageAlreadyContainsThePackageElementWithNameAndIdButOfDifferentTypeDBTypeGroupIdBeingImportedTypeGroupId",
             _strSolName, keyedName, id, element_type, source_id, type, packageGroupId);
