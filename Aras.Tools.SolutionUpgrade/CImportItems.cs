@@ -380,22 +380,18 @@ namespace Aras.Tools.SolutionUpgrade
                 //poltyped set associations contains sublcass only properties like this related_id. related_id throws server expection and set of associations fails                
                 //here are reassociation contains system properties like related_id, sort_order, source_id
                 string keyedName = property.SelectSingleNode("source_id/@keyed_name")?.InnerText;
-                string[] propertyNames = new string[0]
-                {
-                }
-                ;
+                string[] propertyNames = new string[0];
                 // Only items whose source keyed name is "Change Controlled Relationship" and whose
                 // name is related_id, sort_order or source_id are removed. All others return false
                 // and become edits.
                 if (keyedName == "Change Controlled Relationship")
                 {
-                    propertyNames = new string[3]
+                    propertyNames = new[]
                     {
                         "related_id",
                         "sort_order",
                         "source_id"
-                    }
-                    ;
+                    };
                 }
                 else
                 {
