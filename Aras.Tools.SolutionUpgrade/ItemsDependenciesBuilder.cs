@@ -187,14 +187,14 @@ namespace Aras.Tools.SolutionUpgrade
         /// <returns>list of sorted import items</returns>
         public IList<ImportItem> SortItemsByDependencyOrder(TextWriter logWriter)
         {
-            // Step 0. Resolve renames
+            // Resolve renames
             //Resolve renames in the XML before saving it to graph creation process. Resolved xml composes dependency links that we lose otherwise.
             ResolveRenames(logWriter);
             //finally, resolve Polyitem dependencies. 
 
             var polyItemTypesData = _polyItemTypesProvider.GetPolyItemTypesData(_allImportItems);
 
-            // Step 1. Collect all import items dependencies
+            // Collect all import items dependencies
             foreach (var importItem in _allImportItems)
             {
                 // ItemType key can be defined in this package. Let's collect it.
@@ -274,7 +274,7 @@ namespace Aras.Tools.SolutionUpgrade
             // graph nodes.
             ApplyDependencyCustomizations();
 
-            // Step 2. Sort import items
+            // Sort import items
             _orderedDependencyGraph = _dependencyGraph
                 // most independend
                 .OrderBy(i => i.Value.Count)
