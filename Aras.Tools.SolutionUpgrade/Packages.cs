@@ -55,7 +55,7 @@ namespace Aras.Tools.SolutionUpgrade
           foreach (var lang in document.SelectNodes("//Item/*/@xml:lang", GetNamespaceManager(document)).Cast<XmlNode>().Select(n => n.Value).Distinct())
           {
             // This check uses the raw value but the stored value is lowercased, so mixed-case
-            // duplicates can pile up in the bag. Distinct on line 556 removes them.
+            // duplicates can pile up in the bag. The Distinct below removes them.
             if (!languages.Contains(lang))
             {
               languages.Add(lang.ToLowerInvariant());
