@@ -116,8 +116,7 @@ namespace Aras.Tools.SolutionUpgrade
                     xw.Flush();
                     // The text is read after Flush so the writer's buffered output has reached the
                     // StringWriter.
-                    string prettyXml = stringWriter.ToString();
-                    return prettyXml;
+                    return stringWriter.ToString();
                 }
             }
         }

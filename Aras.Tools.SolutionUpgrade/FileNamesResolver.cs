@@ -96,9 +96,7 @@ namespace Aras.Tools.SolutionUpgrade
                 return root; // Return root directory itself
             }
 
-            var result = BuildResolvedPath(root, segments, isAbsolute: true);
-            
-            return result;
+            return BuildResolvedPath(root, segments, isAbsolute: true);
         }
 
         /// <summary>
