@@ -235,8 +235,8 @@ namespace Aras.Tools.QuameVanGui.ViewModels {
           OnFail(CoreResources.OperationFailed.GetStringByFormat(this._inputPropertyPackage.ActionType));
         }
       }
-      catch (Exception exception1) {
-        OnFail(exception1.Message);
+      catch (Exception ex) {
+        OnFail(ex.Message);
         // The status is updated first, then the exception is rethrown, so the background task ends
         // faulted.
         throw;

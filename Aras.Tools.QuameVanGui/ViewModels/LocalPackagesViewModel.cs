@@ -97,12 +97,12 @@ namespace Aras.Tools.QuameVanGui.ViewModels
         private void AddReferenceDropAndDrop(object inObject)
         {
             // Only drops carrying files are handled; any other dragged data is ignored.
-            if (!(inObject is IDataObject obj) || !obj.GetDataPresent(DataFormats.FileDrop))
+            if (!(inObject is IDataObject dataObject) || !dataObject.GetDataPresent(DataFormats.FileDrop))
             {
                 return;
             }
 
-            var data = obj.GetData(DataFormats.FileDrop, true) as string[];
+            var data = dataObject.GetData(DataFormats.FileDrop, true) as string[];
             if (data is not null && Linq::Enumerable.Any(data))
             {
                 // Only the first dropped item is used, and only when it is a folder; files are
