@@ -21,7 +21,7 @@ namespace Aras.Tools.QuameVanGui.Implementations
         /// </summary>
         internal static string ShowDirectoryDialog(string title)
         {
-            string url = null;
+            string folderPath = null;
             using (FolderSelectDialog dlg = new FolderSelectDialog())
             {
                 dlg.Title = title;
@@ -31,26 +31,26 @@ namespace Aras.Tools.QuameVanGui.Implementations
 
                 if (dlg.ShowDialog(windowHandle))
                 {
-                    url = dlg.FileName;
+                    folderPath = dlg.FileName;
                 }
             }
 
-            return url;
+            return folderPath;
         }
 
         internal static string ShowFileDialog(string filter)
         {
-            string url = null;
+            string filePath = null;
             OpenFileDialog openFileDialog = new OpenFileDialog();
             openFileDialog.Filter = filter;
 
-            // ShowDialog returns bool?, so only an explicit true counts. Cancel leaves url null.
+            // ShowDialog returns bool?, so only an explicit true counts. Cancel leaves filePath null.
             if (openFileDialog.ShowDialog() == true)
             {
-                url = openFileDialog.FileName;
+                filePath = openFileDialog.FileName;
             }
 
-            return url;
+            return filePath;
         }
     }
 }

@@ -66,9 +66,9 @@ namespace Aras.Tools.QuameVanGui.ViewModels
                         // left out here, so each name is shown once, under the first module that
                         // lists it. This check only sees groups already added, so it depends on
                         // the order of _currentModules.
-                        var includeProperties = m.RequiredPropertiesHashSet.Where(x => !_requiredPropertiesGroups.Any(r => r.PropertyModelUiItems.Any(y => y.Name == x.Name))).ToList();
+                        var requiredProperties = m.RequiredPropertiesHashSet.Where(x => !_requiredPropertiesGroups.Any(r => r.PropertyModelUiItems.Any(y => y.Name == x.Name))).ToList();
                         var nonEssentialProperties = m.OptionalPropertiesHashSet.Where(x => !_requiredPropertiesGroups.Any(r => r.PropertyModelUiItems.Any(y => y.Name == x.Name))).ToList();
-                        _requiredPropertiesGroups.Add(new RequiredPropertiesGroup(m.LabelModule, GetPropertiesUiFromProperties(includeProperties, nonEssentialProperties)));
+                        _requiredPropertiesGroups.Add(new RequiredPropertiesGroup(m.LabelModule, GetPropertiesUiFromProperties(requiredProperties, nonEssentialProperties)));
                     });
                     // When a DB backup is requested the groups all start collapsed. Otherwise the
                     // first group opens so the user lands on editable fields. This is skipped when
