@@ -44,8 +44,7 @@ namespace Aras.Tools.QuameVanGui.Styles
         /// </summary>
         public static IntPtr GetWindowHandle(this Window window)
         {
-            var wndHelper = new WindowInteropHelper(window);
-            return wndHelper.Handle;
+            return new WindowInteropHelper(window).Handle;
         }
     }
 }

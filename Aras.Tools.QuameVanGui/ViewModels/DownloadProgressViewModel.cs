@@ -148,8 +148,7 @@ namespace Aras.Tools.QuameVanGui.ViewModels {
     }
 
     protected override void OnRequestClose() {
-      MessageBoxResult messageBoxResult = MessageBoxWpf.ShowQuestion(CommonResources.QuestionCancelDownloading);
-      if (messageBoxResult == MessageBoxResult.Yes) {
+      if (MessageBoxWpf.ShowQuestion(CommonResources.QuestionCancelDownloading) == MessageBoxResult.Yes) {
         if (!DownloadIsFinished) {
           try {
             // Set before cancelling, so that when PerformAction returns a failure, Download
