@@ -219,7 +219,7 @@ internal class TaskExecutor
         // as ImportIntoDb does.
         Logger.Instance.WriteLog.Info(CommonResources.ImportDBPatchStarted.GetStringByFormat(task.ManifestFilePath));
 
-        ImportDBPatchType importDBPatchTask = new(task, inputParameters);
+        ImportDBPatchTask importDBPatchTask = new(task, inputParameters);
 
         OperationResult result = importDBPatchTask.Execute(cancellationToken);
 

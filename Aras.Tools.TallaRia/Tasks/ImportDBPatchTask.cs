@@ -19,7 +19,7 @@ namespace Aras.Tools.TallaRia.Tasks;
 
 /// <summary>Class for executing Import of custom database patches to Innovator.</summary>
 /// <seealso cref="Aras.Tools.TallaRia.Tasks.ImportLanguagePackTask" />
-internal class ImportDBPatchType(ImportDBPatch importDBPatch, InputParameters inputParameters) : BaseTask(importDBPatch.FailOnError)
+internal class ImportDBPatchTask(ImportDBPatch importDBPatch, InputParameters inputParameters) : BaseTask(importDBPatch.FailOnError)
 {
     #region Private fields
 
