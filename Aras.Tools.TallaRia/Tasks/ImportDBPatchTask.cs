@@ -33,18 +33,18 @@ internal class ImportDBPatchTask(ImportDBPatch importDBPatch, InputParameters in
     protected override void ExecuteTask(CancellationToken cancellationToken)
     {
         //Validate the mandatory parameters for the imported.
-        string paramName = ValidationValue.CheckValueOnNullOrEmpty(new Dictionary<string, object>
+        string errorMessage = ValidationValue.CheckValueOnNullOrEmpty(new Dictionary<string, object>
         {
             { _inputParameters.SystemProperties.InnovatorUrl.Name, _inputParameters.SystemProperties.InnovatorUrl.Value },
             { _inputParameters.SystemProperties.InnovatorDb.Name, _inputParameters.SystemProperties.InnovatorDb.Value },
             { _inputParameters.SystemProperties.InnovatorUserName.Name, _inputParameters.SystemProperties.InnovatorUserName.Value },
             { _inputParameters.SystemProperties.InnovatorPassword.Name, _inputParameters.SystemProperties.InnovatorPassword.Value }
         });
-        // The name of the first empty connection setting is returned, and the import stops before
+        // A message for each empty connection setting is returned, and the import stops before
         // any login is made.
-        if (!string.IsNullOrEmpty(paramName))
+        if (!string.IsNullOrEmpty(errorMessage))
         {
-            throw new ArgumentNullException(paramName, CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(paramName));
+            throw new ArgumentNullException(errorMessage, CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(errorMessage));
         }
 
         CItemHelper cItemHelper = CreateCItemHelper();
@@ -62,8 +62,8 @@ internal class ImportDBPatchTask(ImportDBPatch importDBPatch, InputParameters in
         importExportManager.ApplyDBUpdateManifest(param);
         // Errors are collected in the factory rather than thrown, so it is checked after the
         // update to fail the task.
-        paramName = messagesFactory.GetErrorMessage().Text;
-        if (!string.IsNullOrEmpty(paramName))
+        errorMessage = messagesFactory.GetErrorMessage().Text;
+        if (!string.IsNullOrEmpty(errorMessage))
         {
             throw new QuameVanException(CommonResources.FailedToImportDBPatches);
         }

@@ -32,16 +32,16 @@ internal class ImportLanguagePackTask(ImportLanguagePack import, InputParameters
     protected override void ExecuteTask(CancellationToken cancellationToken)
     {
         //Validate the mandatory parameters for the imported.
-        string paramName = ValidationValue.CheckValueOnNullOrEmpty(new Dictionary<string, object>
+        string errorMessage = ValidationValue.CheckValueOnNullOrEmpty(new Dictionary<string, object>
         {
             { _inputParameters.SystemProperties.InnovatorUrl.Name, _inputParameters.SystemProperties.InnovatorUrl.Value },
             { _inputParameters.SystemProperties.InnovatorDb.Name, _inputParameters.SystemProperties.InnovatorDb.Value },
             { _inputParameters.SystemProperties.InnovatorUserName.Name, _inputParameters.SystemProperties.InnovatorUserName.Value },
             { _inputParameters.SystemProperties.InnovatorPassword.Name, _inputParameters.SystemProperties.InnovatorPassword.Value }
         });
-        if (!string.IsNullOrEmpty(paramName))
+        if (!string.IsNullOrEmpty(errorMessage))
         {
-            throw new ArgumentNullException(paramName, CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(paramName));
+            throw new ArgumentNullException(errorMessage, CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(errorMessage));
         }
 
         CItemHelper cItemHelper = CreateCItemHelper();
@@ -58,10 +58,10 @@ internal class ImportLanguagePackTask(ImportLanguagePack import, InputParameters
 
         // Import errors are gathered in the message factory, not thrown, so the first error text
         // is raised here.
-        paramName = messagesFactory.GetErrorMessage().Text;
-        if (!string.IsNullOrEmpty(paramName))
+        errorMessage = messagesFactory.GetErrorMessage().Text;
+        if (!string.IsNullOrEmpty(errorMessage))
         {
-            throw new QuameVanException(paramName);
+            throw new QuameVanException(errorMessage);
         }
     }
 

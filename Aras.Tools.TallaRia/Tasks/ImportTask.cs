@@ -44,7 +44,7 @@ internal class ImportTask(Import import, InputParameters inputParameters, string
         }
 
         //Validate the mandatory parameters for the imported.
-        string paramName = ValidationValue.CheckValueOnNullOrEmpty(new Dictionary<string, object>
+        string errorMessage = ValidationValue.CheckValueOnNullOrEmpty(new Dictionary<string, object>
         {
             { _inputParameters.SystemProperties.InnovatorUrl.Name, _inputParameters.SystemProperties.InnovatorUrl.Value },
             { _inputParameters.SystemProperties.InnovatorDb.Name, _inputParameters.SystemProperties.InnovatorDb.Value },
@@ -54,9 +54,9 @@ internal class ImportTask(Import import, InputParameters inputParameters, string
         });
         // Unlike the other imports, the package name is also required here because it labels the
         // release.
-        if (!string.IsNullOrEmpty(paramName))
+        if (!string.IsNullOrEmpty(errorMessage))
         {
-            throw new ArgumentNullException(paramName, CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(paramName));
+            throw new ArgumentNullException(errorMessage, CommonResources.MsgArgumentsForImportEmpty.GetStringByFormat(errorMessage));
         }
 
         IMessagesFactory messagesFactory = new MessagesFactory();
@@ -70,10 +70,10 @@ internal class ImportTask(Import import, InputParameters inputParameters, string
 
         // The import reports failures through the message factory, so an error text is turned into
         // an exception here.
-        paramName = messagesFactory.GetErrorMessage().Text;
-        if (!string.IsNullOrEmpty(paramName))
+        errorMessage = messagesFactory.GetErrorMessage().Text;
+        if (!string.IsNullOrEmpty(errorMessage))
         {
-            throw new QuameVanException(paramName);
+            throw new QuameVanException(errorMessage);
         }
     }
 
