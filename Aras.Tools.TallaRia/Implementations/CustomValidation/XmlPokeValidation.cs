@@ -27,13 +27,13 @@ namespace Aras.Tools.TallaRia.Implementations.CustomValidation
 
                 XmlAttribute attributeFilePath = node.Attributes["file"];
 
-                XmlAttribute attributeXPathExpression = node.Attributes["property"];
+                XmlAttribute attributeProperty = node.Attributes["property"];
 
-                if (attributeFilePath == null && attributeXPathExpression == null)
+                if (attributeFilePath == null && attributeProperty == null)
                 {
                     errorMessage.AppendLine(CommonResources.XmlPokeOneOfTwoAttributesIsRequired.GetStringByFormat("file", "property"));
                 }
-                else if (attributeFilePath != null && attributeXPathExpression != null)
+                else if (attributeFilePath != null && attributeProperty != null)
                 {
                     errorMessage.AppendLine(CommonResources.XmlPokeContentShouldBeSetOnlyByOneAttribute.GetStringByFormat("file", "property"));
                 }
