@@ -11,7 +11,7 @@ namespace Aras.Tools.TallaRia.Implementations.Commands.CompositeCommands
     /// The lock is static, so undo steps never overlap across instances, including the catch-path
     /// undo in InstallCommand.
     /// </summary>
-    private static readonly object Obj = new object();
+    private static readonly object UndoLock = new object();
 
     private readonly IList<ICommand> _commandsList;
     private readonly IManagersContainer _managersContainer;
@@ -34,7 +34,7 @@ namespace Aras.Tools.TallaRia.Implementations.Commands.CompositeCommands
 
       foreach (var command in _commandsList)
       {
-        lock (Obj)
+        lock (UndoLock)
         {
           result = command.Execute(cancellationToken);
 
