@@ -26,7 +26,7 @@ namespace Aras.Tools.TallaRia.Implementations
 			: base(configPath)
 		{
 			_properties = properties; 
-			SetInitialDataByElementName(actionName);
+			SetInitialDataByActionName(actionName);
 		}
 		
 		#endregion
@@ -53,7 +53,7 @@ namespace Aras.Tools.TallaRia.Implementations
 		/// <summary>
 		/// Any other action name leaves both fields unset.
 		/// </summary>
-		private void SetInitialDataByElementName(string actionName)
+		private void SetInitialDataByActionName(string actionName)
 		{
 			switch (actionName)
 			{

@@ -20,16 +20,16 @@ namespace Aras.Tools.TallaRia.Implementations
 		private readonly string _packagePath;
 		private readonly InputParameters _inputParameters;
 		private readonly string _moduleId;
-		private readonly string _rootElementName;
+		private readonly string _actionName;
 
-		internal TasksIterator(string relativePath, string packagePath, IPackageConfigWrapper packageConfigWrapper, InputParameters inputParameters, string moduleId, string rootElementName)
+		internal TasksIterator(string relativePath, string packagePath, IPackageConfigWrapper packageConfigWrapper, InputParameters inputParameters, string moduleId, string actionName)
 		{
 			_packageConfigWrapper = packageConfigWrapper;
 			_relativePath = relativePath;
 			_packagePath = packagePath;
 			_inputParameters = inputParameters;
 			_moduleId = moduleId;
-			_rootElementName = rootElementName;
+			_actionName = actionName;
 		}
 
 		/// <summary>
@@ -135,7 +135,7 @@ namespace Aras.Tools.TallaRia.Implementations
 			{
 				// The task comes from a freshly fetched tree by key, not from node.Value. Both
 				// trees must number nodes the same way, and an unknown key gives a null task.
-				var task = GetTaskFromNode(node, _rootElementName);
+				var task = GetTaskFromNode(node, _actionName);
 				operationResult.CombineGenericResult(ExecuteTask(task, cancellationToken));
 			}
 		}
@@ -145,7 +145,7 @@ namespace Aras.Tools.TallaRia.Implementations
 		/// </summary>
 		private void CompositeTasksExecutor(TreeNode<object> rootNode, ref OperationResult<bool> operationResult, CancellationToken cancellationToken)
 		{
-			var task = GetTaskFromNode(rootNode, _rootElementName);
+			var task = GetTaskFromNode(rootNode, _actionName);
 			if (task is IfElement)
 			{
 				// The cast assumes an If task always yields OperationResult<bool>. Its children
@@ -184,9 +184,9 @@ namespace Aras.Tools.TallaRia.Implementations
 			return TaskExecutor.ExecuteTask(task, _relativePath, _packagePath, _packageConfigWrapper, _inputParameters, cancellationToken);
 		}
 
-		private object GetTaskFromNode(TreeNode<object> rootNode, string rootElementName)
+		private object GetTaskFromNode(TreeNode<object> rootNode, string actionName)
 		{
-			var packageTasksTree = _packageConfigWrapper.GetTasksTree(_moduleId, rootElementName);
+			var packageTasksTree = _packageConfigWrapper.GetTasksTree(_moduleId, actionName);
 			var task = packageTasksTree.SearchNode(rootNode.Key);
 			return task != null ? task.Value : null;
 		}
