@@ -230,7 +230,7 @@ namespace Aras.Tools.TallaRia.Helpers
 
             // This checks only whether either property exists, whatever its value. Their presence
             // lifts the Client and Server subfolder rule below.
-            var severConfigPath = inputProperties.Any(x => x.Value.Name.Equals("InnovatorClient.Dir", System.StringComparison.OrdinalIgnoreCase)
+            var hasClientOrServerDirProperty = inputProperties.Any(x => x.Value.Name.Equals("InnovatorClient.Dir", System.StringComparison.OrdinalIgnoreCase)
                                                     || x.Value.Name.Equals("InnovatorServer.Dir", System.StringComparison.OrdinalIgnoreCase));
 
             foreach (var propertyModel in inputProperties.Where(x => !string.IsNullOrEmpty(x.Value.Value) && x.Value.TypeProperty == TypeProperty.Directory).Select(x => x.Value))
@@ -246,13 +246,13 @@ namespace Aras.Tools.TallaRia.Helpers
                     // does not handle it.
                     var version = new Version(toolMinVersion);
                     var version118 = new Version("1.18");
-                    var minVersionOf260 = version >= version118;
+                    var toolMinVersionAtLeast118 = version >= version118;
                     var clientPathIsExists = FileManager.DirectroryExists(Path.Combine(propertyModel.Value, "Client"));
                     var serverPathIsExists = FileManager.DirectroryExists(Path.Combine(propertyModel.Value, "Server"));
                     // The Client and Server subfolders are required only when the package's tool
                     // minimum version is at least 1.18 and neither separate client nor server
                     // directory property is defined.
-                    if (minVersionOf260 && (!clientPathIsExists || !serverPathIsExists) && !severConfigPath)
+                    if (toolMinVersionAtLeast118 && (!clientPathIsExists || !serverPathIsExists) && !hasClientOrServerDirProperty)
                     {
                         throw new QuameVanException(CommonResources.InnovatorDirectoryMustContainsSubfolders.GetStringByFormat(propertyModel.Name, propertyModel.Value));
                     }
