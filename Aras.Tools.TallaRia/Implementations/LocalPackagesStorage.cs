@@ -250,8 +250,8 @@ namespace Aras.Tools.TallaRia.Implementations
 			OperationResult structureCheckResult = new PackageStructure(package.ConfigPath).CheckStructure();
             if (structureCheckResult.Status == StatusResult.Success)
             {
-		        var p = XmlService.GetObjectFromXml<PackageConfig>(package.ConfigPath);
-                package = FillPackageEntity(package, p);
+		        var packageConfig = XmlService.GetObjectFromXml<PackageConfig>(package.ConfigPath);
+                package = FillPackageEntity(package, packageConfig);
             }
             else
             {
@@ -276,31 +276,31 @@ namespace Aras.Tools.TallaRia.Implementations
         }
 
 
-        static Package FillPackageEntity(Package package, PackageConfig p)
+        static Package FillPackageEntity(Package package, PackageConfig packageConfig)
         {
 			
-            package.Copyright = p.PackageInfo.Copyright;
-            package.Description = p.PackageInfo.Description;
-            package.Name = p.PackageInfo.Name;
-            package.Label = p.PackageInfo.Label;
-            package.Owner = p.PackageInfo.Owner;
-            package.PackageType = p.PackageInfo.TypePackage;
-            package.Version = p.PackageInfo.Version;
-            package.VersionLabel = p.PackageInfo.VersionLabel;
-			package.DoBackupAvailable = p.Installation != null && p.Installation.DoBackup;
-			package.DoBackupCodeTreeToGit = p.Installation != null && p.Installation.DoBackupCodeTreeToGit;
-			package.CheckPackageLevelDependency = p.Installation != null && p.Installation.CheckPackageLevelDependency;
+            package.Copyright = packageConfig.PackageInfo.Copyright;
+            package.Description = packageConfig.PackageInfo.Description;
+            package.Name = packageConfig.PackageInfo.Name;
+            package.Label = packageConfig.PackageInfo.Label;
+            package.Owner = packageConfig.PackageInfo.Owner;
+            package.PackageType = packageConfig.PackageInfo.TypePackage;
+            package.Version = packageConfig.PackageInfo.Version;
+            package.VersionLabel = packageConfig.PackageInfo.VersionLabel;
+			package.DoBackupAvailable = packageConfig.Installation != null && packageConfig.Installation.DoBackup;
+			package.DoBackupCodeTreeToGit = packageConfig.Installation != null && packageConfig.Installation.DoBackupCodeTreeToGit;
+			package.CheckPackageLevelDependency = packageConfig.Installation != null && packageConfig.Installation.CheckPackageLevelDependency;
 			package.BackupPath = Path.Combine(package.PackagePath, "Backup");
 			package.LogPath = Path.Combine(package.PackagePath, "Logs");
 			// The icon path is resolved against the real package folder, so it also works for
 			// referenced packages, while the backup and log paths stay under the local folder.
-			if(!string.IsNullOrEmpty(p.PackageInfo.PackageIcon))
+			if(!string.IsNullOrEmpty(packageConfig.PackageInfo.PackageIcon))
 			{
-				package.PackageIcon = Path.Combine(package.PackageRealPath, p.PackageInfo.PackageIcon);
+				package.PackageIcon = Path.Combine(package.PackageRealPath, packageConfig.PackageInfo.PackageIcon);
 			}
-            package.MoreInformationLink = p.PackageInfo.MoreInformationLink;
-			package.IsCompatible = string.IsNullOrEmpty(p.PackageInfo.ToolMinVersionRequired) ? true : AssemblyHelper.PackageCompatibleWithVersionTool(p.PackageInfo.ToolMinVersionRequired);
-			package.ToolMinVersion = p.PackageInfo.ToolMinVersionRequired;
+            package.MoreInformationLink = packageConfig.PackageInfo.MoreInformationLink;
+			package.IsCompatible = string.IsNullOrEmpty(packageConfig.PackageInfo.ToolMinVersionRequired) ? true : AssemblyHelper.PackageCompatibleWithVersionTool(packageConfig.PackageInfo.ToolMinVersionRequired);
+			package.ToolMinVersion = packageConfig.PackageInfo.ToolMinVersionRequired;
             return package;
         }
     }

@@ -33,7 +33,7 @@ namespace Aras.Tools.TallaRia.Implementations
 
             foreach (var module in configObject.Installation.Modules)
             {
-                var m = new ModuleForInstall
+                var moduleForInstall = new ModuleForInstall
                 {
                     Id = module.Id,
                     LabelModule = string.IsNullOrEmpty(module.LabelModule) ? module.Id : module.LabelModule,
@@ -48,10 +48,10 @@ namespace Aras.Tools.TallaRia.Implementations
                         ? module.OptionalProperties.Split(new[] {'|'}, StringSplitOptions.None).ToList()
                         : new List<string>();
 
-                m.SetProperties(GetProperties(requiredProperties, propertyDictionary),
+                moduleForInstall.SetProperties(GetProperties(requiredProperties, propertyDictionary),
                         GetProperties(optionalProperties, propertyDictionary));
 
-                modulesForInstall.Add(m);
+                modulesForInstall.Add(moduleForInstall);
             }
 
             return modulesForInstall;
