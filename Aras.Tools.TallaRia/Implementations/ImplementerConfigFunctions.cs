@@ -177,10 +177,10 @@ namespace Aras.Tools.TallaRia.Implementations
             }
 
             parameters = HandleParameters(parameters);
-            var parameter0 = parameters[0];
-            var parameter1 = parameters[1];
+            var source = parameters[0];
+            var value = parameters[1];
 
-            var result = ExtraConfigFunction.StringContains(parameter0, parameter1);
+            var result = ExtraConfigFunction.StringContains(source, value);
             return PatternForReturnBoleanValue.GetStringByFormat(result);
         }
 
@@ -202,11 +202,11 @@ namespace Aras.Tools.TallaRia.Implementations
             }
 
             parameters = HandleParameters(parameters);
-            var parameter0 = parameters[0];
-            var parameter1 = parameters[1];
-            var parameter2 = parameters[2];
+            var source = parameters[0];
+            var oldValue = parameters[1];
+            var newValue = parameters[2];
 
-            if (ExtraConfigFunction.StringReplace(parameter0, parameter1, parameter2, out string value))
+            if (ExtraConfigFunction.StringReplace(source, oldValue, newValue, out string value))
             {
                 return value.WrapInDoubleQuotes();
             }
@@ -232,13 +232,13 @@ namespace Aras.Tools.TallaRia.Implementations
             }
 
             parameters = HandleParameters(parameters);
-            var parameter0 = parameters[0];
-            var parameter1 = parameters[1];
-            var parameter2 = parameters[2];
+            var source = parameters[0];
+            var startIndexText = parameters[1];
+            var lengthText = parameters[2];
 
             // The && order makes sure StringSubstring only runs once both numeric arguments have
             // parsed.
-            if (ExtraConfigFunction.IntParse(parameter1, out var value1) && ExtraConfigFunction.IntParse(parameter2, out var value2) && ExtraConfigFunction.StringSubstring(parameter0, value1, value2, out var value))
+            if (ExtraConfigFunction.IntParse(startIndexText, out var startIndex) && ExtraConfigFunction.IntParse(lengthText, out var length) && ExtraConfigFunction.StringSubstring(source, startIndex, length, out var value))
             {
                 return value.WrapInDoubleQuotes();
             }
