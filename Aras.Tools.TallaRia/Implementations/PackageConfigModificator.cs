@@ -100,17 +100,17 @@ namespace Aras.Tools.TallaRia.Implementations
 
         private static string ReplacePropertiesInString(string str, IDictionary<string, PropertyModel> properties, IList<ContentResource> resources)
         {
-            string name = str;
-            name = ReplaceResourceIntoLine(name, resources);
-            if (RxMacro.Matches(name).Count > 0)
+            string line = str;
+            line = ReplaceResourceIntoLine(line, resources);
+            if (RxMacro.Matches(line).Count > 0)
             {
-                name = ReplecaValueByLexemOperator(name);
-                name = ReplaceValueIntoLine(name, properties.ToList());
-                name = ReplacePropertyInLine(name, properties.ToList());
-                name = ReplecaValueByLexemFuncion(name, properties.ToList());
+                line = ReplecaValueByLexemOperator(line);
+                line = ReplaceValueIntoLine(line, properties.ToList());
+                line = ReplacePropertyInLine(line, properties.ToList());
+                line = ReplecaValueByLexemFuncion(line, properties.ToList());
             }
 
-            return name;
+            return line;
         }
 
         internal static string ModifyConfigByResources(string configString, IList<ContentResource> resources)
