@@ -10,8 +10,7 @@ namespace Aras.Tools.TallaRia.Helpers
     
     internal static string GetCurrentAssemblyVersion()
     {
-      var assemblyVersion = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).ProductVersion;
-      return assemblyVersion;
+      return FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).ProductVersion;
     }
 
     internal static bool PackageCompatibleWithVersionTool(string minVersionRequired)

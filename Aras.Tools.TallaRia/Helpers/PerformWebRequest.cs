@@ -65,10 +65,9 @@ namespace Aras.Tools.TallaRia.Helpers
         internal PerformWebRequest(Uri requestUri, string method, string data)
             : this(requestUri, method)
         {
-            var dataForPost = data;
             // The data is sent as-is, so callers must pass it already form-encoded. HttpWebRequest
             // will not open a request stream for GET.
-            var byteArray = Encoding.UTF8.GetBytes(dataForPost);
+            var byteArray = Encoding.UTF8.GetBytes(data);
 
             _request.ContentType = "application/x-www-form-urlencoded";
             // ContentLength has to be set before GetRequestStream, and it must match the bytes
@@ -82,8 +81,7 @@ namespace Aras.Tools.TallaRia.Helpers
         internal PerformWebRequest(Uri requestUri, string method, string data, IDictionary<string, string> headers)
             : this(requestUri, method)
         {
-            var dataForPost = data;
-            var byteArray = Encoding.UTF8.GetBytes(dataForPost);
+            var byteArray = Encoding.UTF8.GetBytes(data);
 
             _request.ContentType = "application/x-www-form-urlencoded";
             _request.ContentLength = byteArray.Length;

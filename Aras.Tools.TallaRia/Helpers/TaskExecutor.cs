@@ -258,9 +258,7 @@ internal class TaskExecutor
     {
         // Unlike the other steps, Echo writes no start or finish log lines around its own output.
         EchoTask echoTask = new(task, packageConfigWrapper);
-        OperationResult result = echoTask.Execute(cancellationToken);
-
-        return result;
+        return echoTask.Execute(cancellationToken);
     }
 
     #endregion
@@ -395,9 +393,7 @@ internal class TaskExecutor
         // Evaluates the condition without start or finish log lines. The boolean result is the
         // outcome of the condition.
         IfTask ifTask = new(task);
-        OperationResult<bool> result = ifTask.Execute(cancellationToken) as OperationResult<bool>;
-
-        return result;
+        return ifTask.Execute(cancellationToken) as OperationResult<bool>;
     }
 
     #endregion

@@ -48,8 +48,7 @@ namespace Aras.Tools.TallaRia.Implementations
             }
 
             var languageFile = GetLanguageFileByLanguage(language);
-            var contentResourceFile = XmlService.GetObjectFromXml<ContentResourceFile>(GetFilePath(languageFile.Path));
-            return contentResourceFile;
+            return XmlService.GetObjectFromXml<ContentResourceFile>(GetFilePath(languageFile.Path));
         }
 
         private LanguageFile GetLanguageFileByLanguage(string language)

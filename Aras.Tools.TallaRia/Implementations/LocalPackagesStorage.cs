@@ -87,8 +87,7 @@ namespace Aras.Tools.TallaRia.Implementations
 		{
 			// Each call rescans the workspace through PackageList. When duplicates match, the
 			// first one found wins, and package.config files are listed before package.ref files.
-			Package package = PackageList.FirstOrDefault(p => p.Name == name && p.Version == version);
-			return package;
+			return PackageList.FirstOrDefault(p => p.Name == name && p.Version == version);
 		}
 		
 		public IList<GroupPackages> GetLocalAvailableGroupPackagesByFilter(string filter)

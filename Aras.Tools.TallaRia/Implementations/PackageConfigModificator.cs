@@ -119,9 +119,7 @@ namespace Aras.Tools.TallaRia.Implementations
 
             foreach (string lineInConfig in configString.Split('\n'))
             {
-                string currentLine = lineInConfig;
-                currentLine = ReplaceResourceIntoLine(currentLine, resources);
-                resultString.Append(currentLine).Append('\n');
+                resultString.Append(ReplaceResourceIntoLine(lineInConfig, resources)).Append('\n');
             }
 
             // Drops the line break added after the last line.

@@ -29,7 +29,6 @@ internal class IfTask(IfElement ifElement) : BaseTaskGeneric<bool>(false)
 
         // bool.Parse accepts only true or false, in any case and with surrounding spaces, and
         // throws on any other text.
-        var result = bool.Parse(_ifElement.Test);
-        SetOperationResult(result);
+        SetOperationResult(bool.Parse(_ifElement.Test));
     }
 }

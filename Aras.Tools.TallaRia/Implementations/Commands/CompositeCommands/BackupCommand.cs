@@ -39,8 +39,7 @@ namespace Aras.Tools.TallaRia.Implementations.Commands.CompositeCommands
           tasks[i] = _acyncCommandsList[i].Execute();
         }
 
-        var waitableTasks = tasks.ToArray();
-        Task.WaitAll(waitableTasks);
+        Task.WaitAll(tasks.ToArray());
 
         // Only the first failed task's result is returned; other failures are not logged. A task
         // that throws makes WaitAll raise an AggregateException, which goes to the general catch
