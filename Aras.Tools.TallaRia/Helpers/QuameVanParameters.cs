@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using Aras.Tools.TallaRia.Extensions;
 using Aras.Tools.TallaRia.Implementations;
-using Aras.Tools.TallaRia.Interfaces;
 using Aras.Tools.TallaRia.Models;
 using Aras.Tools.TallaRia.Resources;
 using Aras.Tools.TallaRia.Exceptions;
@@ -188,7 +187,7 @@ namespace Aras.Tools.TallaRia.Helpers
         {
             IList<PropertyModel> propertyModels = new List<PropertyModel>();
 
-            var modules = ((IPackageConfigWrapper)new PackageConfigWrapper(configPath))
+            var modules = new PackageConfigWrapper(configPath)
                             .GetModulesFromPackageConfigByConfigPath
                             .Where(x => InputParameters.InstallationModuleIdsSelectedByUser.Contains(x.Id)).ToList();
 
@@ -268,7 +267,7 @@ namespace Aras.Tools.TallaRia.Helpers
 
         private IList<SelectedLanguagePackage> EnsureThatLanguagePacksAreInstalled(IList<SelectedLanguagePackage> selectedLanguagePacks)
         {
-            var modules = ((IPackageConfigWrapper)new PackageConfigWrapper(InputParameters.PackageConfigPath)).PackageConfig.Installation.Modules
+            var modules = new PackageConfigWrapper(InputParameters.PackageConfigPath).PackageConfig.Installation.Modules
                  .Where(m => m.LanguagePackImports.Any() && InputParameters.InstallationModuleIdsSelectedByUser.Any(cm => cm == m.Id)).ToList();
 
             if (!modules.Any())
@@ -329,7 +328,7 @@ namespace Aras.Tools.TallaRia.Helpers
         private static OperationResult CheckingLanguagePacks(InputParameters inputParameters)
         {
             var result = new OperationResult();
-            var languagesFromPackage = ((IPackageConfigWrapper)new PackageConfigWrapper(inputParameters.PackageConfigPath)).PackageConfig.Installation.Modules
+            var languagesFromPackage = new PackageConfigWrapper(inputParameters.PackageConfigPath).PackageConfig.Installation.Modules
                 .Where(m => m.LanguagePackImports.Any() && inputParameters.InstallationModuleIdsSelectedByUser.Any(cm => cm == m.Id))
                 .SelectMany(module => module.LanguagePackImports.Select(languagePackImport => Path.GetFullPath(languagePackImport.Path).ReplaceBackSlashToForwardSlash()).Select(fullpathForLanguage => fullpathForLanguage.Split('/').Reverse().ToArray()[2])).Distinct().ToList();
 

@@ -1,5 +1,4 @@
 using System.IO;
-using Aras.Tools.TallaRia.Interfaces;
 using Aras.Tools.TallaRia.Models;
 
 namespace Aras.Tools.TallaRia.Implementations
@@ -18,7 +17,7 @@ namespace Aras.Tools.TallaRia.Implementations
         /// directory holding the config file.
         /// </summary>
         protected ContentResourceFile ContentResourceFile =>
-            ((ILanguageFileWrapper)new LanguageFileWrapper(PackagePath)).GetContentResourceFile();
+            new LanguageFileWrapper(PackagePath).GetContentResourceFile();
 
         private string PackagePath => Path.GetDirectoryName(ConfigPath);
     }
